@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using System.IO;
+using ThirdParty.Analytics;
+
+public class DisplayOurGame : MonoBehaviour {
+
+	public Text txtButtonTitle;
+	public Image imgGameBg;
+	public Image imgGameLogo;
+	public AspectRatioFitter aspectRatio;
+	public AspectRatioFitter aspectRatioLogo;
+ 
+	private string url;
+	private string imageUrl;
+	private string logoUrl;
+	private string name;
+
+	public void DisplayOurGameData(OurGamesResponse.Items item)
+	{
+		txtButtonTitle.text = item.button;
+		imageUrl = item.asset.src;
+		logoUrl = item.logo;
+		name = item.name;
+		// Prefixes keep background and logo files apart when both URLs end in the same file name.
+		string resName = "promote_ui_back_" + Path.GetFileName(imageUrl);
+		string resNameLogo = "promote_ui_logo_" + Path.GetFileName(logoUrl);
+		Dictionary<string,Asset> localAssets = 
+			new Dictionary<string, Asset> ()  
+			{  
+				{resName, new Asset{srcUrl = item.asset.src,isExpirable = false, forceLocalFileName=resName}},  
+				{resNameLogo, new Asset{srcUrl = item.logo,isExpirable = false, forceLocalFileName=resNameLogo}}
+			};  
+		AssetCache.instance.EnqueueResAndWait(localAssets,OnImagesLoaded);
+		url = item.store.android;
+	}
+
+	/// <summary>
+	/// Names are rebuilt from the stored URLs, so they must match the ones used when enqueuing.
+	/// </summary>
+	void OnImagesLoaded()
+	{
+		string resName = "promote_ui_back_" + Path.GetFileName(imageUrl);
+		// Background ratio is height over width, while the logo below uses width over height.
+		aspectRatio.aspectRatio = (float)AssetCache.instance.LoadSprite(resName).texture.height / (float)AssetCache.instance.LoadSprite(resName).texture.width;
+		imgGameBg.sprite = AssetCache.instance.LoadSprite(resName);
+	
+		string resNameLogo = "promote_ui_logo_" + Path.GetFileName(logoUrl);
+		aspectRatioLogo.aspectRatio = (float)AssetCache.instance.LoadSprite(resNameLogo).texture.width / (float)AssetCache.instance.LoadSprite(resNameLogo).texture.height;
+		imgGameLogo.sprite = AssetCache.instance.LoadSprite(resNameLogo);
+    }
+
+	/// <summary>
+	/// Opens the Android store link stored by DisplayOurGameData.
+	/// </summary>
+	public void DicoverButtonClickEvent()
+	{
+		AnalyticsManager.SharedInstance.TrackContentEvent("tap_promote", name);
+		Application.OpenURL(url);
+	}
+}
