@@ -1,0 +1,125 @@
+// Stand-in for the Google Mobile Ads plug-in (AdMob) and its mediation adapters: ads load and report
+// loaded on the next frame; a shown interstitial reports closed; a shown rewarded video reports its
+// reward, then closed; native ads report loaded. Each show and consent call is printed.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace GoogleMobileAds.Api
+{
+    public static class MobileAds
+    {
+        public static void Initialize(string appId) { EngineHost.Print("Ads: initialized " + appId); }
+    }
+
+    public class AdRequest
+    {
+        public Dictionary<string, string> Extras { get; private set; }
+        public class Builder
+        {
+            readonly Dictionary<string, string> extras = new Dictionary<string, string>();
+            public Builder AddExtra(string key, string value) { extras[key] = value; return this; }
+            public AdRequest Build() { return new AdRequest { Extras = new Dictionary<string, string>(extras) }; }
+        }
+    }
+
+    public class Reward : EventArgs
+    {
+        public string Type { get; set; }
+        public double Amount { get; set; }
+    }
+
+    public class AdFailedToLoadEventArgs : EventArgs { public string Message { get; set; } }
+    public class UnifiedNativeAd { public string AdUnitId { get; internal set; } }
+    public class UnifiedNativeAdEventArgs : EventArgs { public UnifiedNativeAd nativeAd { get; set; } }
+
+    public class InterstitialAd
+    {
+        readonly string adUnitId;
+        bool loaded;
+        public event EventHandler<EventArgs> OnAdLoaded;
+        public event EventHandler<EventArgs> OnAdClosed;
+        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+        public void LoadAd(AdRequest request)
+        {
+            EngineHost.NextFrame(() => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); });
+        }
+        public bool IsLoaded() { return loaded; }
+        public void Show()
+        {
+            if (!loaded) return;
+            loaded = false;
+            EngineHost.Print("Ad shown: interstitial " + adUnitId);
+            EngineHost.NextFrame(() => OnAdClosed?.Invoke(this, EventArgs.Empty));
+        }
+        public void Destroy() { loaded = false; }
+    }
+
+    public class RewardBasedVideoAd
+    {
+        static readonly RewardBasedVideoAd instance = new RewardBasedVideoAd();
+        public static RewardBasedVideoAd Instance { get { return instance; } }
+        string adUnitId;
+        bool loaded;
+        public event EventHandler<EventArgs> OnAdLoaded;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+        public event EventHandler<Reward> OnAdRewarded;
+        public event EventHandler<EventArgs> OnAdClosed;
+        public void LoadAd(AdRequest request, string adUnitId)
+        {
+            this.adUnitId = adUnitId;
+            EngineHost.NextFrame(() => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); });
+        }
+        public bool IsLoaded() { return loaded; }
+        public void Show()
+        {
+            if (!loaded) return;
+            loaded = false;
+            EngineHost.Print("Ad shown: rewarded video " + adUnitId);
+            EngineHost.NextFrame(() =>
+            {
+                OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 });
+                OnAdClosed?.Invoke(this, EventArgs.Empty);
+            });
+        }
+    }
+
+    public class AdLoader
+    {
+        string adUnitId;
+        public event EventHandler<UnifiedNativeAdEventArgs> OnUnifiedNativeAdLoaded;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+        public void LoadAd(AdRequest request)
+        {
+            EngineHost.NextFrame(() =>
+            {
+                EngineHost.Print("Ad shown: native " + adUnitId);
+                OnUnifiedNativeAdLoaded?.Invoke(this, new UnifiedNativeAdEventArgs { nativeAd = new UnifiedNativeAd { AdUnitId = adUnitId } });
+            });
+        }
+        public class Builder
+        {
+            readonly string adUnitId;
+            public Builder(string adUnitId) { this.adUnitId = adUnitId; }
+            public Builder ForUnifiedNativeAd() { return this; }
+            public AdLoader Build() { return new AdLoader { adUnitId = adUnitId }; }
+        }
+    }
+}
+
+namespace GoogleMobileAds.Api.Mediation.UnityAds
+{
+    public static class UnityAds { public static void SetGDPRConsentMetaData(bool consent) { EngineHost.Print("Ads consent: UnityAds " + consent); } }
+}
+namespace GoogleMobileAds.Api.Mediation.IronSource
+{
+    public static class IronSource { public static void SetConsent(bool consent) { EngineHost.Print("Ads consent: IronSource " + consent); } }
+}
+namespace GoogleMobileAds.Api.Mediation.Chartboost
+{
+    public static class Chartboost { public static void RestrictDataCollection(bool shouldRestrict) { EngineHost.Print("Ads consent: Chartboost restrict " + shouldRestrict); } }
+}
+namespace GoogleMobileAds.Api.Mediation.AppLovin
+{
+    public static class AppLovin { public static void SetHasUserConsent(bool consent) { EngineHost.Print("Ads consent: AppLovin " + consent); } }
+}

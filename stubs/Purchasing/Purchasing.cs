@@ -1,0 +1,120 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing) and the store behind it: it initializes the
+// products it is given (with no local price) and answers every purchase unpaid (failed), unless a
+// test's own call to BillingStandIn.AnswerPaid(true) has set it to pay; then it completes the
+// purchase with a receipt and a new transaction id.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Purchasing
+{
+    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+
+    public static class BillingStandIn
+    {
+        internal static bool paid;
+        /// <summary>For tests only: from now on purchases are paid (true) or declined (false).</summary>
+        public static void AnswerPaid(bool pay) { paid = pay; }
+    }
+
+    public class ProductDefinition
+    {
+        public string id { get; internal set; }
+        public ProductType type { get; internal set; }
+    }
+
+    public class ProductMetadata
+    {
+        public string localizedPriceString { get; internal set; } = "";
+        public string isoCurrencyCode { get; internal set; } = "";
+        public decimal localizedPrice { get; internal set; }
+    }
+
+    public class Product
+    {
+        public ProductDefinition definition { get; internal set; }
+        public ProductMetadata metadata { get; internal set; } = new ProductMetadata();
+        public bool availableToPurchase { get; internal set; } = true;
+        public string receipt { get; internal set; }
+        public string transactionID { get; internal set; }
+        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
+    }
+
+    public class ProductCollection
+    {
+        internal readonly List<Product> list = new List<Product>();
+        public Product WithID(string id) { return list.FirstOrDefault(p => p.definition.id == id); }
+        public Product[] all { get { return list.ToArray(); } }
+    }
+
+    public class PurchaseEventArgs
+    {
+        public Product purchasedProduct { get; internal set; }
+    }
+
+    public interface IExtensionProvider { }
+    public interface IPurchasingModule { }
+
+    public interface IStoreController
+    {
+        ProductCollection products { get; }
+        void InitiatePurchase(Product product);
+        void ConfirmPendingPurchase(Product product);
+    }
+
+    public interface IStoreListener
+    {
+        void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+        void OnInitializeFailed(InitializationFailureReason error);
+        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+        void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason);
+    }
+
+    public class StandardPurchasingModule : IPurchasingModule
+    {
+        static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
+        public static StandardPurchasingModule Instance() { return instance; }
+    }
+
+    public class ConfigurationBuilder
+    {
+        internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
+        public static ConfigurationBuilder Instance(IPurchasingModule module, params IPurchasingModule[] others) { return new ConfigurationBuilder(); }
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
+        {
+            products.Add(new ProductDefinition { id = id, type = type });
+            return this;
+        }
+    }
+
+    class StoreController : IStoreController, IExtensionProvider
+    {
+        internal IStoreListener listener;
+        public ProductCollection products { get; } = new ProductCollection();
+        public void InitiatePurchase(Product product)
+        {
+            EngineHost.Print("Billing: purchase " + product.definition.id + (BillingStandIn.paid ? " paid" : " unpaid"));
+            EngineHost.NextFrame(() =>
+            {
+                if (!BillingStandIn.paid) { listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined); return; }
+                product.transactionID = Guid.NewGuid().ToString("N");
+                product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + product.definition.id + "\"}";
+                listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
+            });
+        }
+        public void ConfirmPendingPurchase(Product product) { }
+    }
+
+    public static class UnityPurchasing
+    {
+        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            var controller = new StoreController { listener = listener };
+            foreach (ProductDefinition d in builder.products) controller.products.list.Add(new Product { definition = d });
+            EngineHost.NextFrame(() => listener.OnInitialized(controller, controller));
+        }
+    }
+}

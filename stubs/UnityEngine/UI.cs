@@ -1,0 +1,186 @@
+// Stand-in for UnityEngine.UI and UnityEngine.Events / EventSystems: the UI components hold what the
+// game sets (texts, sprites, colours, toggles); Graphic.CrossFadeAlpha fades over the engine's clock;
+// toggles in a ToggleGroup behave as radio buttons. Nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public class UnityEvent
+    {
+        readonly List<UnityAction> listeners = new List<UnityAction>();
+        public void AddListener(UnityAction call) { listeners.Add(call); }
+        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
+        public void RemoveAllListeners() { listeners.Clear(); }
+        public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
+    }
+
+    public class UnityEvent<T0>
+    {
+        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
+        public void RemoveAllListeners() { listeners.Clear(); }
+        public void Invoke(T0 arg) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg); }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class AbstractEventData { }
+    public class BaseEventData : AbstractEventData { }
+    public class PointerEventData : BaseEventData { public Vector2 position; }
+    public interface IEventSystemHandler { }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public class UIBehaviour : MonoBehaviour { }
+}
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        public Color color = Color.white;
+        public Material material;
+        public CanvasRenderer canvasRenderer
+        {
+            get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); }
+        }
+        /// <summary>Fades the CanvasRenderer's alpha to the target over the engine's clock.</summary>
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
+        {
+            CanvasRenderer r = canvasRenderer;
+            float from = r.GetAlpha(), t = 0;
+            if (duration <= 0) { r.SetAlpha(alpha); return; }
+            EngineHost.AddTicker(() =>
+            {
+                t += Time.deltaTime;
+                r.SetAlpha(from + (alpha - from) * Mathf.Clamp01(t / duration));
+                return t >= duration;
+            });
+        }
+    }
+
+    public class MaskableGraphic : Graphic { }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public Sprite sprite;
+        public Type type;
+        public float fillAmount = 1f;
+        public bool preserveAspect;
+    }
+
+    public class RawImage : MaskableGraphic { public Texture texture; }
+
+    public class Text : MaskableGraphic
+    {
+        public string text = "";
+        public int fontSize = 14;
+    }
+
+    public class Selectable : UIBehaviour { public bool interactable = true; }
+
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+    }
+
+    public class Toggle : Selectable
+    {
+        public class ToggleEvent : UnityEvent<bool> { }
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        [SerializeField] private bool on;
+        [SerializeField] private ToggleGroup toggleGroup;
+        public ToggleGroup group
+        {
+            get { return toggleGroup; }
+            set { toggleGroup = value; if (value != null && on) value.NotifyOn(this); }
+        }
+        /// <summary>Setting it fires onValueChanged when the value changes; in a group, turning one on turns the others off.</summary>
+        public bool isOn
+        {
+            get { return on; }
+            set
+            {
+                if (on == value) return;
+                on = value;
+                if (value && toggleGroup != null) toggleGroup.NotifyOn(this);
+                onValueChanged.Invoke(value);
+            }
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        public bool allowSwitchOff;
+        IEnumerable<Toggle> Members()
+        {
+            return EngineHost.LiveObjects().SelectMany(g => g.GetComponents<Toggle>()).Where(t => t.group == this);
+        }
+        internal void NotifyOn(Toggle toggle)
+        {
+            foreach (Toggle t in Members().ToList()) if (t != toggle && t.isOn) t.isOn = false;
+        }
+        public IEnumerable<Toggle> ActiveToggles() { return Members().Where(t => t.isOn && t.gameObject.activeInHierarchy).ToList(); }
+    }
+
+    public class InputField : Selectable
+    {
+        public class SubmitEvent : UnityEvent<string> { }
+        public string text = "";
+        public SubmitEvent onEndEdit = new SubmitEvent();
+        public Text placeholder;
+        public Text textComponent;
+    }
+
+    public class ScrollRect : UIBehaviour
+    {
+        public RectTransform content;
+        public bool horizontal = true, vertical = true;
+        public float horizontalNormalizedPosition;
+        public float verticalNormalizedPosition;
+    }
+
+    public class Mask : UIBehaviour { }
+
+    public class AspectRatioFitter : UIBehaviour
+    {
+        public float aspectRatio = 1f;
+    }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        public float matchWidthOrHeight;
+    }
+
+    public abstract class LayoutGroup : UIBehaviour
+    {
+        public void CalculateLayoutInputHorizontal() { }
+        public void CalculateLayoutInputVertical() { }
+        public void SetLayoutHorizontal() { }
+        public void SetLayoutVertical() { }
+    }
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup { public float spacing; }
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public class GridLayoutGroup : LayoutGroup { }
+    public class ContentSizeFitter : UIBehaviour { }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public static class SceneManager { }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode { Off, On }
+}
