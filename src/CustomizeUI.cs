@@ -21,6 +21,11 @@ public class CustomizeUI : MonoBehaviour
         // With islog set, prints the full hierarchy path to find which object carries this
         // component.
         if (islog) Debug.Log("Object Name" + GetGameObjectPath(this.gameObject));
+        // An object that wakes after the config has loaded takes the theme at once.
+        if (GameManager.instance != null && GameManager.instance.getGameData().GetBigConfig() != null)
+            OnLoadGameData();
+        else
+            ActionEvents.OnLoadGameData += OnLoadGameData;
     }
 
     /// <summary>

@@ -192,7 +192,7 @@ class GamePlayPhoneSMS : MonoBehaviour
         // Inserting at 0 makes the shrink run alongside the 1 s move instead of after it.
         sequence.Insert(0f, transform.DOScale(hiddenScale, 1f));
 
-        Invoke("ClearContainer", 1f);
+        Invoke("ClearMessagesContainer", 1f);
     }
 
     public void SetupNPC(string headerText, string text, string gender)

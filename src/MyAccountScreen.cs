@@ -292,7 +292,7 @@ public class MyAccountScreen : MonoBehaviour
     /// </summary>
     void OnUserDeleted()
     {
-        GameManager.instance.getGameData().ResetPersistentUser();
+        GameManager.instance.getGameData().ResetPersistentUser(false);
         FBManager.SharedInstance.LogoutUser();
         ActionEvents.LogoutPlayer();
         GameManager.instance.SwitchTo(1);

@@ -1,3 +1,4 @@
+using Assets.Scripts.Api;
 using Proyecto26;
 using System.Collections.Generic;
 using UnityEngine;

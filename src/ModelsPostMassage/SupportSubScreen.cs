@@ -1,3 +1,4 @@
+using Assets.Scripts.Api;
 using Spine.Unity.Examples;
 using Proyecto26;
 using UnityEngine;

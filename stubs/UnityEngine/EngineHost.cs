@@ -320,6 +320,7 @@ namespace UnityEngine
             if (c is MonoBehaviour mb)
             {
                 if (active && mb.awakened && mb.enabled) Message(mb, "OnDisable");
+                if (mb.awakened) Message(mb, "OnDestroy");
                 StopCoroutine(mb, null);
                 invocations.RemoveAll(i => i.target == mb);
                 behaviours.Remove(mb);

@@ -1,0 +1,7 @@
+/// <summary>
+/// GameManager states the in-game options leave to.
+/// </summary>
+public enum MiniGmameSceneState
+{
+    GAME_MENU_SCREEN_STATE = GameManager.GAMESTATE_CHAPTERS
+}
