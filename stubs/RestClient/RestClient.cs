@@ -136,7 +136,8 @@ namespace Proyecto26
             var message = new HttpRequestMessage(new HttpMethod(options.Method ?? method), options.Uri);
             string body = !string.IsNullOrEmpty(options.BodyString) ? options.BodyString
                         : options.Body != null ? JsonUtility.ToJson(options.Body) : null;
-            if (body != null) message.Content = new StringContent(body, Encoding.UTF8, "application/json");
+            if (body != null || message.Method != HttpMethod.Get && message.Method != HttpMethod.Delete)
+                message.Content = new StringContent(body ?? "", Encoding.UTF8, "application/json");
             if (options.Headers != null)
                 foreach (var h in options.Headers) message.Headers.TryAddWithoutValidation(h.Key, h.Value);
             Task<(long, string)> task = Exchange(message);
