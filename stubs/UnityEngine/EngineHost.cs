@@ -117,7 +117,18 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- objects and lifecycle
         internal static void Register(GameObject go) { objects.Add(go); }
-        internal static IEnumerable<GameObject> LiveObjects() { return objects.Where(o => !o.destroyed).ToList(); }
+        /// <summary>The live objects in hierarchy order: each root, then its children in sibling order.</summary>
+        internal static IEnumerable<GameObject> LiveObjects()
+        {
+            return objects.Where(o => !o.destroyed && o.transform.parentTransform == null).SelectMany(Subtree).ToList();
+        }
+
+        internal static bool InPrefab(GameObject go)
+        {
+            Transform t = go.transform;
+            while (t.parentTransform != null) t = t.parentTransform;
+            return t.gameObject.isPrefab;
+        }
 
         internal static IEnumerable<GameObject> Subtree(GameObject root)
         {

@@ -46,6 +46,16 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>The live components of the given type, those of inactive objects too when asked, in scene order.</summary>
+        public static Object[] FindObjectsOfType(Type type, bool includeInactive = false)
+        {
+            var found = new List<Object>();
+            foreach (GameObject go in EngineHost.LiveObjects())
+                if ((includeInactive && !go.isPrefab && !EngineHost.InPrefab(go)) || go.activeInHierarchy)
+                    found.AddRange(go.components.Where(c => type.IsInstanceOfType(c) && !c.destroyed));
+            return found.ToArray();
+        }
+
         public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, (Transform)null); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
