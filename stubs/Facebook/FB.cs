@@ -45,6 +45,7 @@ namespace Facebook.Unity
         public const string StandInEmail = "facebook.standin@example.com";
 
         public static bool IsInitialized { get; private set; }
+        internal static void Reset() { IsInitialized = false; AccessToken.CurrentAccessToken = null; }
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)

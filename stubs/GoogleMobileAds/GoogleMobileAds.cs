@@ -57,7 +57,8 @@ namespace GoogleMobileAds.Api
 
     public class RewardBasedVideoAd
     {
-        static readonly RewardBasedVideoAd instance = new RewardBasedVideoAd();
+        static RewardBasedVideoAd instance = new RewardBasedVideoAd();
+        internal static void Reset() { instance = new RewardBasedVideoAd(); }
         public static RewardBasedVideoAd Instance { get { return instance; } }
         string adUnitId;
         bool loaded;

@@ -37,6 +37,11 @@ namespace UnityEngine
         /// <summary>Forgets every object, timer and setting: a fresh engine, as when the player starts.</summary>
         public static void Reset()
         {
+            foreach (GameObject go in objects)
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             objects.Clear(); behaviours.Clear(); invocations.Clear(); routines.Clear(); toDestroy.Clear();
             lock (pendingLock) pending.Clear();
             Printed.Clear();
@@ -47,6 +52,10 @@ namespace UnityEngine
             Input.Reset();
             PlayerPrefs.Reload();
             Resources.ClearPrefabs();
+            Screen.width = 1080; Screen.height = 1920; Screen.orientation = ScreenOrientation.Portrait;
+            Facebook.Unity.FB.Reset();
+            UnityEngine.Purchasing.BillingStandIn.paid = false;
+            GoogleMobileAds.Api.RewardBasedVideoAd.Reset();
         }
 
         /// <summary>Runs one frame.</summary>

@@ -150,7 +150,7 @@ namespace UnityPlayer
                 if (child.GetComponent<Image>() is Image image && image.sprite != null) sb.Append(" sprite=" + image.sprite.name);
                 if (child.GetComponent<SpriteRenderer>() is SpriteRenderer sr && sr.sprite != null) sb.Append(" sprite=" + sr.sprite.name);
                 if (child.GetComponent<CanvasGroup>() is CanvasGroup group && group.alpha < 1) sb.Append(" alpha=" + group.alpha.ToString("0.##", CultureInfo.InvariantCulture));
-                if (sb.Length > 0) Say("  " + here + ":" + sb);
+                if (sb.Length > 0 || child.childCount == 0) Say("  " + here + (sb.Length > 0 ? ":" + sb : ""));
                 Describe(child, here);
             }
         }
