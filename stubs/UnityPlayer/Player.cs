@@ -119,6 +119,7 @@ namespace UnityPlayer
             string value = words.Length > 1 ? words[1] : "";
             if (field is InputField input) input.text = value;
             else if (field is Toggle toggle) toggle.isOn = value == "on";
+            else if (field is Text text) text.text = value;
             else throw new ArgumentException(words[0] + " is neither an input field nor a toggle");
         }
 
@@ -137,11 +138,19 @@ namespace UnityPlayer
             }
         }
 
+        // The last three parts of a path, without the frames that only hold a field's object.
+        static string Short(string path)
+        {
+            string[] parts = path.Split('/').Where(p => !p.EndsWith("Frame")).ToArray();
+            return (parts.Length > 3 ? ".../" : "") + string.Join("/", parts.Skip(Math.Max(0, parts.Length - 3)));
+        }
+
         static void Describe(Transform t, string path)
         {
             foreach (Transform child in t)
             {
                 if (!child.gameObject.activeInHierarchy) continue;
+                if (child.GetComponent<CanvasGroup>() is CanvasGroup hidden && hidden.alpha <= 0) continue;
                 string here = path.Length == 0 ? child.name : path + "/" + child.name;
                 var sb = new StringBuilder();
                 if (child.GetComponent<Text>() is Text text && !string.IsNullOrEmpty(text.text)) sb.Append(" text=\"" + text.text.Replace("\n", "\\n") + "\"");
@@ -150,7 +159,8 @@ namespace UnityPlayer
                 if (child.GetComponent<Image>() is Image image && image.sprite != null) sb.Append(" sprite=" + image.sprite.name);
                 if (child.GetComponent<SpriteRenderer>() is SpriteRenderer sr && sr.sprite != null) sb.Append(" sprite=" + sr.sprite.name);
                 if (child.GetComponent<CanvasGroup>() is CanvasGroup group && group.alpha < 1) sb.Append(" alpha=" + group.alpha.ToString("0.##", CultureInfo.InvariantCulture));
-                if (sb.Length > 0 || child.childCount == 0) Say("  " + here + (sb.Length > 0 ? ":" + sb : ""));
+                bool marker = child.childCount == 0 && child.GetComponents<Component>().Length == 1;
+                if (sb.Length > 0 || marker) Say("  " + Short(here) + (sb.Length > 0 ? ":" + sb : ""));
                 Describe(child, here);
             }
         }
