@@ -158,6 +158,10 @@ namespace UnityPlayer
                 if (child.GetComponent<Toggle>() is Toggle toggle) sb.Append(" toggle=" + (toggle.isOn ? "on" : "off"));
                 if (child.GetComponent<Image>() is Image image && image.sprite != null) sb.Append(" sprite=" + image.sprite.name);
                 if (child.GetComponent<SpriteRenderer>() is SpriteRenderer sr && sr.sprite != null) sb.Append(" sprite=" + sr.sprite.name);
+                foreach (Behaviour effect in child.GetComponents<Behaviour>())
+                    if (effect.enabled && effect.GetType().Namespace == "UnityStandardAssets.ImageEffects") sb.Append(" effect=" + effect.GetType().Name);
+                if (child.GetComponent<ParticleSystem>() != null) sb.Append(" particles");
+                if (child.GetComponent<Spine.Unity.SkeletonAnimation>() is Spine.Unity.SkeletonAnimation anim) sb.Append(" animation=" + anim.AnimationName);
                 if (child.GetComponent<CanvasGroup>() is CanvasGroup group && group.alpha < 1) sb.Append(" alpha=" + group.alpha.ToString("0.##", CultureInfo.InvariantCulture));
                 bool marker = child.childCount == 0 && child.GetComponents<Component>().Length == 1;
                 if (sb.Length > 0 || marker) Say("  " + Short(here) + (sb.Length > 0 ? ":" + sb : ""));
