@@ -92,6 +92,53 @@ namespace Game.Tests
             return this;
         }
 
+        /// <summary>Taps the gameplay screen (a first tap finishes the typing), then lets the next scene come.</summary>
+        public void Advance(float seconds = 4f)
+        {
+            if (UnityEngine.Object.FindObjectsOfType(typeof(RedBlueGames.Tools.TextTyper.TextTyper)).Cast<RedBlueGames.Tools.TextTyper.TextTyper>().Any(t => t.IsTyping))
+                Do("tap", 0.1f);
+            Do("tap", seconds);
+        }
+
+        /// <summary>From the chapters screen: plays the current chapter up to its first scene.</summary>
+        public void StartChapter()
+        {
+            Do("do ChapterScreen.PlayButtonClickEvent", 6);
+        }
+
+        /// <summary>Plays on, scene after scene, as a player would (first answer, a typed name), until the end of chapter screen.</summary>
+        public void PlayToEndOfChapter()
+        {
+            for (int i = 0; i < 40 && !EndOfChapter.instance.gameObject.activeSelf; i++)
+            {
+                if (GamePlayScreen.instance.answersPanel.gameObject.activeInHierarchy)
+                    Do("do GamePlayScreen.OnAnswerButton 0", 4);
+                else if (GamePlayPhoneSMS.instance.objAnswers[0].activeInHierarchy)
+                    Do("do GamePlayPhoneSMS.OnAnswerButton 0", 4);
+                else if (GamePlayScreen.instance.inputBoxPanel.gameObject.activeInHierarchy)
+                {
+                    Do("set GamePlayScreen.textAskDialogInputField Ann");
+                    Do("do GamePlayScreen.OnInputDataOK", 4);
+                }
+                else
+                    Advance();
+            }
+            Run(3);
+        }
+
+        /// <summary>Makes an e-mail account on the server, as another device would have.</summary>
+        public void CreateAccount(string email, string password)
+        {
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                var body = new System.Net.Http.StringContent("{\"email\":\"" + email + "\",\"password\":\"" + password + "\"}");
+                http.PostAsync(Server.BaseUrl + "auth/account", body).Result.EnsureSuccessStatusCode();
+            }
+        }
+
+        public string PopupText { get { return PopupScreen.instance.txtMessage.text; } }
+        public bool PopupShown { get { return PopupScreen.instance.gameObject.activeSelf; } }
+
         public void Dispose()
         {
             Server.Dispose();
