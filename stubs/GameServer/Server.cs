@@ -169,7 +169,7 @@ namespace GameServer
                 case "PUT chapters/current/answer/#": return Answer(account, int.Parse(p[3]));
                 case "GET chapters/current/assets": return Success(account, Story(account.avatar.chapterId)["assets"]);
                 case "POST chapters/#/vote/#": return Success(account, new JObject { ["chapter"] = int.Parse(p[1]), ["score"] = int.Parse(p[3]) });
-                case "GET sms/#": return Success(account, new JObject { ["items"] = Data("sms.json")[p[1]] ?? new JArray() });
+                case "GET sms/#": return Success(account, new JObject { ["items"] = SmsHistory(account, int.Parse(p[1])) });
                 case "POST bank/purchase": return Purchase(account, input);
                 case "GET rewards/daily": return Success(account, new JObject { ["timer"] = SecondsLeft(account.avatar.dailyAt) });
                 case "GET rewards/daily/open": return OpenDaily(account);
@@ -425,6 +425,26 @@ namespace GameServer
                 ["events"] = new JObject { ["chapter"] = new JObject { ["state"] = "completed", ["next"] = nextChapter } },
                 ["plan"] = new JObject { ["elements"] = new JArray(), ["events"] = new JArray(), ["functions"] = new JArray(), ["filters"] = new JArray(), ["modes"] = new JArray() }
             });
+        }
+
+        /// <summary>The phone's history with an NPC: the earlier messages, then those of this chapter's SMS scenes up to the current one.</summary>
+        JArray SmsHistory(Account a, int npcId)
+        {
+            var items = new JArray(((JArray)Data("sms.json")[npcId.ToString()] ?? new JArray()).ToList());
+            JArray scenes = (JArray)Story(a.avatar.chapterId)["scenes"];
+            a.avatar.scene.TryGetValue(a.avatar.chapterId, out int current);
+            foreach (JToken scene in scenes.Take(current + 1))
+            {
+                JToken plan = scene["plan"];
+                if (!plan["modes"].Any(m => (string)m == "sms") || (int)plan["npc_id"] != npcId) continue;
+                foreach (JToken e in plan["elements"].Where(e => (bool)e["speaker"] && e["texts"]["a1"] != null && e["texts"]["a2"] == null))
+                    items.Add(new JObject
+                    {
+                        ["type"] = e["type"], ["name"] = e["name_alias"], ["gender"] = e["gender"],
+                        ["texts"] = new JArray(new JObject { ["text"] = e["texts"]["a1"]["text"] })
+                    });
+            }
+            return items;
         }
 
         JObject Pictures(Account a)

@@ -65,5 +65,33 @@ namespace Game.Tests
                 Assert.Contains(Object.FindObjectsOfType(typeof(Spine.Unity.SkeletonAnimation)).Cast<Spine.Unity.SkeletonAnimation>(), s => s.name == "lee_anim(Clone)");
             }
         }
+
+        [Fact]
+        public void Job10_EndOfChapter_VoteThenNextChapterWithItsPhone()
+        {
+            using (var game = new GameRun())
+            {
+                game.AsGuest();
+                game.StartChapter();
+                game.PlayToEndOfChapter();
+                Assert.True(EndOfChapter.instance.gameObject.activeSelf);
+                Assert.False(EndOfChapter.instance.btnNextChapter.activeSelf);
+
+                game.Do("do EndOfChapter.BtnLikeClicked", 2);
+                game.Do("do EndOfChapter.BtnDislikeClicked", 2);
+                Assert.Equal(1, game.Requests("POST chapters/1/vote/1"));
+                Assert.Equal(0, game.Requests("/vote/0"));
+                Assert.Equal("Thanks for your vote!", EndOfChapter.instance.textThanks.text);
+                Assert.True(EndOfChapter.instance.btnNextChapter.activeSelf);
+
+                game.Do("do EndOfChapter.BtnNextChapterClicked", 8);
+                Assert.Equal(1, game.Requests("PUT chapters/2/start"));
+                game.Advance(5);
+                Assert.Equal(1, game.Requests("GET sms/2"));
+                var bubbles = GamePlayPhoneSMS.instance.container.GetComponentsInChildren<SMSView>();
+                Assert.Equal(new[] { "Are you coming tonight?", "Yes, at nine.", "Don't be late.", "Where are you?" }, bubbles.Select(b => b.textMessage.text));
+                Assert.Equal("On my way", GamePlayPhoneSMS.instance.objAnswersText[1].text);
+            }
+        }
     }
 }
