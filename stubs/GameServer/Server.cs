@@ -13,13 +13,16 @@ namespace GameServer
 {
     public class Server : IDisposable
     {
-        const int DailyChestSeconds = 24 * 3600, RandomChestSeconds = 4 * 3600, UsernamePrice = 5;
+        const int DailyChestSeconds = 24 * 3600, RandomChestSeconds = 4 * 3600, UsernamePrice = 2;
 
         class Account
         {
             public int id;
             public string email, password, facebookId, adId, username;
             public bool guest;
+            public int nameChanges;
+            // The first change of name is free.
+            public int NamePrice { get { return nameChanges == 0 ? 0 : UsernamePrice; } }
             public Avatar avatar = new Avatar();
         }
 
@@ -143,7 +146,7 @@ namespace GameServer
                 case "POST auth/recover": return Recover(input);
                 case "GET support/faq": return Payload(Data("faq.json"));
                 case "POST support/contact":
-                case "POST support/report": return SupportMessage(input);
+                case "POST support/report": return SupportMessage(input, Caller(request));
                 case "GET games": return Payload(Data("games.json"));
                 case "GET bank": return Payload(Data("bank.json"));
             }
@@ -161,7 +164,7 @@ namespace GameServer
                     accounts.Remove(account);
                     foreach (string t in sessions.Where(s => s.Value == account).Select(s => s.Key).ToList()) sessions.Remove(t);
                     return new JObject { ["status"] = "success", ["errors"] = new JArray() };
-                case "GET avatars/#/username": return Success(account, new JObject { ["username"] = account.avatar.name, ["price"] = UsernamePrice.ToString() });
+                case "GET avatars/#/username": return Success(account, new JObject { ["username"] = account.avatar.name, ["price"] = account.NamePrice.ToString() });
                 case "PUT avatars/#/username": return ChangeName(account, (string)input["username"] ?? request.QueryString["username"]);
                 case "GET chapters": return Chapters(account);
                 case "PUT chapters/#/start": return StartChapter(account, int.Parse(p[1]), false);
@@ -261,7 +264,8 @@ namespace GameServer
             JObject o = Success(a, new JObject
             {
                 ["message"] = message, ["token"] = token,
-                ["user"] = new JObject { ["id"] = a.id, ["guest"] = a.guest, ["email"] = a.email, ["username"] = a.username, ["state"] = a.guest ? 0 : 1, ["ad_id"] = a.adId }
+                // A guest has no user yet: only its avatar.
+                ["user"] = a.guest ? null : new JObject { ["id"] = a.id, ["guest"] = false, ["email"] = a.email, ["username"] = a.username, ["state"] = 1, ["ad_id"] = a.adId }
             });
             return o;
         }
@@ -323,18 +327,21 @@ namespace GameServer
         JObject ChangeName(Account a, string name)
         {
             if (string.IsNullOrWhiteSpace(name)) return Error("The name can't be empty.");
-            if (a.avatar.energyPremium < UsernamePrice) return Error("Changing your name costs " + UsernamePrice + " premium energy.");
-            a.avatar.energyPremium -= UsernamePrice;
+            int price = a.NamePrice;
+            if (a.avatar.energyPremium < price) return Error("Changing your name costs " + price + " premium energy.");
+            a.avatar.energyPremium -= price;
+            a.nameChanges++;
             a.username = a.avatar.name = name.Trim();
-            return Success(a, new JObject { ["username"] = a.username, ["price"] = UsernamePrice.ToString() });
+            return Success(a, new JObject { ["username"] = a.username, ["price"] = a.NamePrice.ToString() });
         }
 
-        JObject SupportMessage(JObject input)
+        JObject SupportMessage(JObject input, Account caller)
         {
             string email = (string)input["email"];
             if (string.IsNullOrEmpty(email) || !email.Contains("@")) return Error("Please enter a valid e-mail.");
             if (((string)input["message"] ?? "").Length <= 80) return Error("Your message is too short.");
-            return Payload(new JObject { ["message"] = "Thank you, we received your message." });
+            var answer = new JObject { ["message"] = "Thank you, we received your message." };
+            return caller != null ? Success(caller, answer) : Payload(answer);
         }
 
         // ------------------------------------------------------------------ chapters and story

@@ -139,7 +139,7 @@ namespace Game.Tests
                 Assert.Equal(1, game.Requests("DELETE avatar/cache"));
                 Assert.Equal(1, game.Requests("GET localization?lang=es"));
                 Assert.True(game.Active<ChapterScreen>());
-                Assert.Equal("Capítulo", ChapterScreen.instance.txtChapterDesc1TopPanel.text);
+                Assert.Equal("Capítulo the-message", ChapterScreen.instance.txtChapterDesc1TopPanel.text);
                 Assert.Equal("es", LangaugeList.defaultLang);
             }
         }
