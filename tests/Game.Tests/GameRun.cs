@@ -26,19 +26,22 @@ namespace Game.Tests
         public readonly string DataPath;
         readonly bool ownsData;
 
-        public GameRun(string update = null, string dataPath = null, bool start = true)
+        /// <summary>A second start of the game on the same device (data folder) and server as an earlier run.</summary>
+        public GameRun(GameRun earlier) : this(null, earlier) { }
+
+        public GameRun(string update = null, GameRun earlier = null)
         {
-            ownsData = dataPath == null;
-            DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            ownsData = earlier == null;
+            DataPath = earlier?.DataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable(Application.DataPathVariable, DataPath);
             ResetGameStatics();
             EngineHost.Reset();
             EngineHost.Output = null;
-            Server = new Server(FreePort(), Path.Combine(AppContext.BaseDirectory, "data"), update);
-            Server.Start();
+            Server = earlier?.Server ?? new Server(FreePort(), Path.Combine(AppContext.BaseDirectory, "data"), update);
+            if (earlier == null)
+                Server.Start();
             Environment.SetEnvironmentVariable(Assets.Scripts.Api.RestApi.SERVER_URL_VARIABLE, Server.BaseUrl);
-            if (start)
-                Player.Start();
+            Player.Start();
         }
 
         static int FreePort()
@@ -141,7 +144,8 @@ namespace Game.Tests
 
         public void Dispose()
         {
-            Server.Dispose();
+            if (ownsData)
+                Server.Dispose();
             if (ownsData)
                 try { Directory.Delete(DataPath, true); } catch (Exception) { }
         }
