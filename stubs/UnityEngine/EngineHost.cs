@@ -53,6 +53,8 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             Resources.ClearPrefabs();
             Screen.width = 1080; Screen.height = 1920; Screen.orientation = ScreenOrientation.Portrait;
+            Screen.autorotateToPortrait = true;
+            Screen.autorotateToPortraitUpsideDown = Screen.autorotateToLandscapeLeft = Screen.autorotateToLandscapeRight = false;
             Facebook.Unity.FB.Reset();
             UnityEngine.Purchasing.BillingStandIn.paid = false;
             GoogleMobileAds.Api.RewardBasedVideoAd.Reset();
