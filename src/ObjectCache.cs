@@ -30,15 +30,11 @@ public class ObjectCache
     /// </summary>
     public GameObject GetNextObjectInCache()
     {
-        GameObject obj = null;
-        for (int i = 0; i < cacheSize; i++)
-        {
-            obj = objects[cacheIndex];
-            if (!obj.activeSelf)
-                break;
+        for (int i = 0; i < cacheSize && objects[cacheIndex].activeSelf; i++)
             cacheIndex = (cacheIndex + 1) % cacheSize;
-        }
 
+        // With every copy in use the index is back where it started, at the oldest one.
+        GameObject obj = objects[cacheIndex];
         if (obj.activeSelf)
             Spawner.Destroy(obj);
 

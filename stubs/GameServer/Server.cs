@@ -95,6 +95,7 @@ namespace GameServer
             {
                 if (path.StartsWith("art/"))
                 {
+                    lock (gate) Requests.Add(request.HttpMethod + " " + path);
                     string file = Path.Combine(dataDir, "art", Path.GetFileName(path));
                     if (File.Exists(file)) { answer = File.ReadAllBytes(file); type = file.EndsWith(".wav") ? "audio/wav" : "image/png"; }
                     else { status = 404; answer = Encoding.UTF8.GetBytes("not found"); }
