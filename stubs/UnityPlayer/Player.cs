@@ -157,6 +157,7 @@ namespace UnityPlayer
                 if (child.GetComponent<InputField>() is InputField input) sb.Append(" input=\"" + input.text + "\"");
                 if (child.GetComponent<Toggle>() is Toggle toggle) sb.Append(" toggle=" + (toggle.isOn ? "on" : "off"));
                 if (child.GetComponent<Image>() is Image image && image.sprite != null) sb.Append(" sprite=" + image.sprite.name);
+                if (child.GetComponent<Graphic>() is Graphic graphic && graphic.color != Color.white && (sb.Length > 0 || graphic is Image)) sb.Append(" color=" + graphic.color);
                 if (child.GetComponent<SpriteRenderer>() is SpriteRenderer sr && sr.sprite != null) sb.Append(" sprite=" + sr.sprite.name);
                 foreach (Behaviour effect in child.GetComponents<Behaviour>())
                     if (effect.enabled && effect.GetType().Namespace == "UnityStandardAssets.ImageEffects") sb.Append(" effect=" + effect.GetType().Name);
