@@ -65,7 +65,6 @@ namespace UnityEngine
         readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
         public Material(Shader shader) { this.shader = shader; name = shader?.name; }
         public void SetVector(string name, Vector4 value) { vectors[name] = value; }
-        public Vector4 GetVector(string name) { return vectors.TryGetValue(name, out Vector4 v) ? v : default(Vector4); }
     }
 
     public class Sprite : Object
@@ -89,8 +88,6 @@ namespace UnityEngine
     {
         public static Camera main { get { return FindObjectOfType<Camera>(); } }
         public float orthographicSize = 5f;
-        public bool orthographic = true;
-        public Color backgroundColor;
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
             float unitsPerPixel = orthographicSize * 2 / Screen.height;
@@ -102,7 +99,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
-        public int sortingOrder;
     }
 
     public class SpriteRenderer : Renderer
@@ -130,7 +126,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public float volume = 1f;
-        public bool playOnAwake;
         public bool isPlaying { get; private set; }
         public void Play()
         {
@@ -157,8 +152,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     public class CanvasRenderer : Component
@@ -167,8 +160,6 @@ namespace UnityEngine
         public void SetAlpha(float value) { alpha = value; }
         public float GetAlpha() { return alpha; }
     }
-
-    public class Collider2D : Behaviour { }
 
     /// <summary>Reads src/Resources (or GAME_RESOURCES_PATH) and the prefabs the scene registers.</summary>
     public static class Resources

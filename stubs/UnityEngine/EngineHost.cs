@@ -397,7 +397,7 @@ namespace UnityEngine
             dst.localPosition = src.localPosition; dst.localScale = src.localScale; dst.localRotation = src.localRotation;
             if (src is RectTransform rs && dst is RectTransform rd)
             {
-                rd.sizeDelta = rs.sizeDelta; rd.anchorMin = rs.anchorMin; rd.anchorMax = rs.anchorMax;
+                rd.sizeDelta = rs.sizeDelta;
                 rd.pivot = rs.pivot; rd.offsetMin = rs.offsetMin; rd.offsetMax = rs.offsetMax;
             }
         }

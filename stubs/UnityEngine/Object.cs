@@ -86,7 +86,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return owner; } }
         public Transform transform { get { return owner?.transform; } }
         public override string name { get { return owner?.name; } set { if (owner != null) owner.name = value; } }
-        public string tag { get; set; }
         public T GetComponent<T>() { return owner == null ? default(T) : owner.GetComponent<T>(); }
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
@@ -121,11 +120,8 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time, -1); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke(string methodName) { EngineHost.CancelInvoke(this, methodName); }
-        public void CancelInvoke() { EngineHost.CancelInvoke(this, null); }
-        public bool IsInvoking(string methodName) { return EngineHost.IsInvoking(this, methodName); }
         public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
         public void StopCoroutine(Coroutine routine) { EngineHost.StopCoroutine(this, routine); }
-        public void StopAllCoroutines() { EngineHost.StopCoroutine(this, null); }
     }
 
     public sealed class GameObject : Object
@@ -153,8 +149,6 @@ namespace UnityEngine
 
         public Transform transform { get { return rectTransform; } }
         public GameObject gameObject { get { return this; } }
-        public string tag { get; set; }
-        public int layer { get; set; }
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy
         {
@@ -233,10 +227,7 @@ namespace UnityEngine
         }
         public Vector3 lossyScale { get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); } }
         public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
-        public Vector3 eulerAngles { get; set; }
-        public Vector3 localEulerAngles { get; set; }
         public int childCount { get { return children.Count; } }
-        public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
 
         public Transform parent { get { return parentTransform; } set { SetParent(value); } }
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
@@ -261,20 +252,15 @@ namespace UnityEngine
             list.Remove(this);
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
         }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public Transform Find(string n) { return children.FirstOrDefault(c => c.name == n); }
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
         public void Translate(Vector3 translation, Space relativeTo) { localPosition += translation; }
-        public void Rotate(Vector3 eulers) { localEulerAngles += eulers; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
     }
 
     public sealed class RectTransform : Transform
     {
         public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 offsetMin;
         public Vector2 offsetMax;
@@ -284,10 +270,5 @@ namespace UnityEngine
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
         public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
-        public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size)
-        {
-            if (axis == Axis.Horizontal) sizeDelta.x = size; else sizeDelta.y = size;
-        }
-        public enum Axis { Horizontal, Vertical }
     }
 }

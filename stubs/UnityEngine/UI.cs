@@ -70,28 +70,22 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
-        public Type type;
         public float fillAmount = 1f;
-        public bool preserveAspect;
     }
 
-    public class RawImage : MaskableGraphic { public Texture texture; }
+
+
+    public class RawImage : MaskableGraphic { }
 
     public class Text : MaskableGraphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     public class Selectable : UIBehaviour { public bool interactable = true; }
 
-    public class Button : Selectable
-    {
-        public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick = new ButtonClickedEvent();
-    }
+    public class Button : Selectable { }
 
     public class Toggle : Selectable
     {
@@ -120,7 +114,6 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        public bool allowSwitchOff;
         IEnumerable<Toggle> Members()
         {
             return EngineHost.LiveObjects().SelectMany(g => g.GetComponents<Toggle>()).Where(t => t.group == this);
@@ -134,22 +127,14 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public class SubmitEvent : UnityEvent<string> { }
         public string text = "";
-        public SubmitEvent onEndEdit = new SubmitEvent();
-        public Text placeholder;
-        public Text textComponent;
     }
 
     public class ScrollRect : UIBehaviour
     {
-        public RectTransform content;
-        public bool horizontal = true, vertical = true;
         public float horizontalNormalizedPosition;
         public float verticalNormalizedPosition;
     }
-
-    public class Mask : UIBehaviour { }
 
     public class AspectRatioFitter : UIBehaviour
     {
@@ -168,11 +153,8 @@ namespace UnityEngine.UI
         public void SetLayoutHorizontal() { }
         public void SetLayoutVertical() { }
     }
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup { public float spacing; }
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup { }
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class GridLayoutGroup : LayoutGroup { }
-    public class ContentSizeFitter : UIBehaviour { }
 }
 
 namespace UnityEngine.SceneManagement
