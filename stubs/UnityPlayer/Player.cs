@@ -102,12 +102,8 @@ namespace UnityPlayer
 
         static object FieldOf(object target, string name)
         {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) return f.GetValue(target);
-            }
-            throw new ArgumentException("No field " + name + " on " + target.GetType().Name);
+            FieldInfo f = Scene.FindField(target.GetType(), name) ?? throw new ArgumentException("No field " + name + " on " + target.GetType().Name);
+            return f.GetValue(target);
         }
 
         /// <summary>Types into an input field or sets a toggle on or off.</summary>
