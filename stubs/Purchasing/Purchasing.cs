@@ -1,5 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing) and the store behind it: it initializes the
-// products it is given (with no local price) and answers every purchase unpaid (failed), unless a
+// products it is given, with the local price its own price list holds (as a store's console does),
+// and answers every purchase unpaid (failed), unless a
 // test's own call to BillingStandIn.AnswerPaid(true) has set it to pay; then it completes the
 // purchase with a receipt and a new transaction id.
 using System;
@@ -110,10 +111,22 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
+        /// <summary>The store's price list: product id, price in US dollars.</summary>
+        static readonly Dictionary<string, decimal> prices = new Dictionary<string, decimal>
+        {
+            { "energy_small", 0.99m }, { "energy_medium", 2.99m }, { "energy_large", 6.99m }
+        };
+
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var controller = new StoreController { listener = listener };
-            foreach (ProductDefinition d in builder.products) controller.products.list.Add(new Product { definition = d });
+            foreach (ProductDefinition d in builder.products)
+            {
+                var product = new Product { definition = d };
+                if (prices.TryGetValue(d.id, out decimal price))
+                    product.metadata = new ProductMetadata { localizedPrice = price, isoCurrencyCode = "USD", localizedPriceString = "$" + price.ToString(System.Globalization.CultureInfo.InvariantCulture) };
+                controller.products.list.Add(product);
+            }
             EngineHost.NextFrame(() => listener.OnInitialized(controller, controller));
         }
     }

@@ -69,7 +69,8 @@ namespace UnityEngine
             Input.NextFrame();
             RunPending();
             RunInvokes();
-            foreach (MonoBehaviour mb in behaviours.ToArray())
+            // Only what was active when the pass began updates: a behaviour switched on during it starts next frame.
+            foreach (MonoBehaviour mb in behaviours.Where(b => !b.destroyed && b.isActiveAndEnabled).ToArray())
             {
                 if (mb.destroyed || !mb.isActiveAndEnabled) continue;
                 if (!mb.started) { mb.started = true; Message(mb, "Start"); }

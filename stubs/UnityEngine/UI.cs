@@ -71,10 +71,10 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
+        float fill = 1f;
+        /// <summary>Kept to 0..1, as Unity does.</summary>
+        public float fillAmount { get { return fill; } set { fill = Mathf.Clamp01(value); } }
     }
-
-
 
     public class RawImage : MaskableGraphic { }
 
@@ -127,6 +127,8 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
+        public class OnChangeEvent : UnityEvent<string> { }
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
         public string text = "";
     }
 

@@ -113,7 +113,12 @@ namespace UnityPlayer
             int dot = words[0].LastIndexOf('.');
             object field = FieldOf(Find(words[0].Substring(0, dot)), words[0].Substring(dot + 1));
             string value = words.Length > 1 ? words[1] : "";
-            if (field is InputField input) input.text = value;
+            if (field is InputField input)
+            {
+                if (input.text == value) return;
+                input.text = value;
+                input.onValueChanged.Invoke(value);
+            }
             else if (field is Toggle toggle) toggle.isOn = value == "on";
             else if (field is Text text) text.text = value;
             else throw new ArgumentException(words[0] + " is neither an input field nor a toggle");

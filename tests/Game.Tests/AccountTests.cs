@@ -68,9 +68,9 @@ namespace Game.Tests
                 game.Do("do SupportSubScreen.PostQueryToServerClickEvent");
                 Assert.Equal("Please enter a valid e-mail.", error.text);
                 game.Do("set SupportSubScreen.inputFieldEmail ann@example.com");
+                game.Do("set SupportSubScreen.inputFieldMessage " + new string('a', 30));
+                Assert.Equal("50 more characters (80 minimum)", form.txtCounter.text);
                 game.Do("set SupportSubScreen.inputFieldMessage " + new string('a', 80));
-                game.Do("do SupportSubScreen.UpdateCharacterData inputFieldMessage");
-                Assert.Equal("0 more characters (80 minimum)", form.txtCounter.text);
                 game.Do("do SupportSubScreen.PostQueryToServerClickEvent");
                 Assert.Equal("Your message must have more than 80 characters.", error.text);
                 Assert.Equal(0, game.Requests("support/contact"));

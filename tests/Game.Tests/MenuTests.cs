@@ -18,11 +18,15 @@ namespace Game.Tests
                 game.Do("do GamePlayScreen.GamesOptionsClickEvent");
                 Assert.True(game.Active<GameOptionsScreen>());
                 Assert.True(GameOptionsScreen.instance.musicToggle.isOn);
-                game.Do("do GameOptionsScreen.EnableMusicClickEvent");
-                game.Do("do GameOptionsScreen.EnableBackgroundClickEvent");
+                game.Do("set GameOptionsScreen.musicToggle off");
+                game.Do("set GameOptionsScreen.backgroundEffectToggle off");
                 Assert.Equal(0, PlayerPrefs.GetInt("_audio_music_enabled", 1));
                 Assert.Equal(0, PlayerPrefs.GetInt("_audio_sfx_enabled", 1));
                 Assert.True(game.Printed("Sound stopped: music_gameplay"));
+                game.Do("do GameOptionsScreen.CloseTheScreenClickEvent");
+                game.Do("do GamePlayScreen.GamesOptionsClickEvent");
+                Assert.False(GameOptionsScreen.instance.musicToggle.isOn);
+                Assert.Equal(0, PlayerPrefs.GetInt("_audio_music_enabled", 1));
 
                 game.Do("do GameOptionsScreen.ExitTheGameClickEvent", 3);
                 Assert.True(game.Active<ChapterScreen>());
@@ -45,7 +49,7 @@ namespace Game.Tests
                 Assert.True(game.Active<MenuScreen>());
                 Assert.Equal(0f, ((RectTransform)MenuScreen.instance.transform).anchoredPosition.x);
                 Assert.Equal("20/5", MenuScreen.instance.txtEnergy.text);
-                Assert.Equal(4f, MenuScreen.instance.imgEnergyFillBar.fillAmount);
+                Assert.Equal(1f, MenuScreen.instance.imgEnergyFillBar.fillAmount);
                 game.Do("do MenuScreen.MenuScreenClickEvent");
                 Assert.False(game.Active<MenuScreen>());
 
@@ -67,6 +71,8 @@ namespace Game.Tests
                 InAppPurchaseScreen bank = InAppPurchaseScreen.instance;
                 Assert.Equal("Bag of energy", bank.txtName.text);
                 Assert.Equal("+5", bank.txtBanner.text);
+                Assert.Equal("$2.99", bank.txtPurchaseAmount.text);
+                Assert.Equal(new[] { "$0.99", "$6.99" }, Object.FindObjectsOfType(typeof(DisplayInApp)).Cast<DisplayInApp>().Select(d => d.txtPurchaseAmount.text));
                 Assert.Equal(new[] { "Handful of energy", "Chest of energy" }, Object.FindObjectsOfType(typeof(DisplayInApp)).Cast<DisplayInApp>().Select(d => d.txtName.text));
 
                 game.Do("do InAppPurchaseScreen.InAppBestProductClickEvent", 2);
@@ -75,6 +81,7 @@ namespace Game.Tests
                 game.Do("do PopupScreen.OkayClickEvent");
 
                 BillingStandIn.AnswerPaid(true);
+                Assert.False(bank.fireworks.activeSelf);
                 game.Do("do InAppPurchaseScreen.InAppBestProductClickEvent", 2);
                 Assert.Equal("You received 35 PAs.", game.PopupText);
                 Assert.True(bank.fireworks.activeSelf);
@@ -174,7 +181,7 @@ namespace Game.Tests
                 game.AsGuest();
                 game.Do("do ChapterScreen.SettingsButtonClickEvent");
                 Assert.True(SettingsScreen.instance.musicToggle.isOn);
-                game.Do("do SettingsScreen.EnableMusicClickEvent");
+                game.Do("set SettingsScreen.musicToggle off");
                 Assert.Equal(0, PlayerPrefs.GetInt("_audio_music_enabled", 1));
                 game.Do("do SettingsScreen.LogoutClickEvent", 4);
                 Assert.Equal(1, game.Requests("DELETE auth"));

@@ -39,6 +39,7 @@ namespace Game.Tests
             {
                 game.Run(4);
                 game.Do("key Escape");
+                Assert.True(game.PopupShown);
                 Assert.Equal("You are about to exit the game,\nare you sure you want to exit?", game.PopupText);
                 game.Do("key Escape");
                 Assert.False(game.PopupShown);
@@ -57,6 +58,7 @@ namespace Game.Tests
                 Assert.False(game.Active<GamePlayScreen>());
 
                 game.Do("key Escape");
+                Assert.True(game.PopupShown);
                 Assert.Equal("Do you want to log out?", game.PopupText);
                 game.Do("do PopupScreen.NoClickEvent");
                 game.Do("do ChapterScreen.SettingsButtonClickEvent");
