@@ -188,6 +188,7 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
 
         isOpenChildObject = false;
         isTextTyping = false;
+        nextEnabled = false;
 
         mePanelHeaderBackground.color = Config.GAMEPLAY_BUBBLE_LABEL_ME_BKCOLOR;
         mePanelThoughtsHeaderBackground.color = Config.GAMEPLAY_BUBBLE_LABEL_ME_BKCOLOR;

@@ -54,6 +54,7 @@ public class GameSceneWeather : MonoBehaviour {
     public void CustomInit() {
         currState.Reset();
         prevState.Reset();
+        DisableAllEffects();
     }
     public void StartAdding() {
         currState.CopyTo(prevState);

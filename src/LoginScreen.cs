@@ -35,9 +35,6 @@ public class LoginScreen : MonoBehaviour
     // Start.
     private void Start()
     {
-        // Subscribe before Init so a profile that loads during initialisation still reaches
-        // LoginUserWithFB.
-        FBManager.SharedInstance.OnFacebookProfileLoaded += LoginUserWithFB;
         FBManager.SharedInstance.Init();
     }
 
@@ -127,6 +124,9 @@ public class LoginScreen : MonoBehaviour
     public void LoginWithFacebookClickEvent()
     {
         AudioManager.SharedInstance.PlayButtonClickedSound();
+        // Subscribed per tap (never twice): the handler unsubscribes after the profile it answers.
+        FBManager.SharedInstance.OnFacebookProfileLoaded -= LoginUserWithFB;
+        FBManager.SharedInstance.OnFacebookProfileLoaded += LoginUserWithFB;
         FBManager.SharedInstance.LoginWithReadPerm();
     }
 

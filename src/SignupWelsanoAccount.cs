@@ -35,7 +35,6 @@ public class SignupWelsanoAccount : MonoBehaviour
     {
         // Start runs on the first activation, so Facebook is set up only when the panel first
         // opens.
-        ThirdParty.Facebook.FBManager.SharedInstance.OnFacebookProfileLoaded += LoginUserWithFB;
         ThirdParty.Facebook.FBManager.SharedInstance.Init();
     }
 
@@ -132,6 +131,9 @@ public class SignupWelsanoAccount : MonoBehaviour
     public void SignUpWithFacebookClickEvent()
     {
         AudioManager.SharedInstance.PlayButtonClickedSound();
+        // Subscribed per tap (never twice): the handler unsubscribes after the profile it answers.
+        ThirdParty.Facebook.FBManager.SharedInstance.OnFacebookProfileLoaded -= LoginUserWithFB;
+        ThirdParty.Facebook.FBManager.SharedInstance.OnFacebookProfileLoaded += LoginUserWithFB;
         ThirdParty.Facebook.FBManager.SharedInstance.LoginWithReadPerm();
     }
 

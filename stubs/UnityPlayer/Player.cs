@@ -41,7 +41,7 @@ namespace UnityPlayer
                     case "do": Do(rest); break;
                     case "set": SetField(rest); break;
                     case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); break;
-                    case "tap": GamePlayScreen.instance.OnPointerClick(new PointerEventData()); break;
+                    case "tap": if (GamePlayScreen.instance.isActiveAndEnabled) GamePlayScreen.instance.OnPointerClick(new PointerEventData()); break;
                     case "wait": WaitUntil = UnityEngine.Time.time + float.Parse(rest, CultureInfo.InvariantCulture); break;
                     case "quit": return false;
                     default: Say("Unknown command: " + words[0]); break;

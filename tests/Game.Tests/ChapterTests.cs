@@ -34,8 +34,11 @@ namespace Game.Tests
                 Assert.True(Tile(0).btnReload.gameObject.activeSelf);
                 game.Do("do DisplayChapter#1.ReloadClickEvent");
                 Assert.Equal("Your progress in this chapter will be lost. Restart?", game.PopupText);
-                game.Do("do PopupScreen.OkayClickEvent", 6);
+                int answers = game.Requests("chapters/current/answer/");
+                game.Do("do PopupScreen.OkayClickEvent", 0.1f);
+                game.TapAsGameplayEnters();
                 Assert.Equal(1, game.Requests("PUT chapters/1/restart"));
+                Assert.Equal(answers, game.Requests("chapters/current/answer/"));
                 Assert.True(game.Active<GamePlayScreen>());
                 game.Do("tap");
                 Assert.Equal("It is late when your phone lights up on the table.", GamePlayScreen.instance.textNarrative.text);

@@ -84,13 +84,27 @@ namespace Game.Tests
                 Assert.Equal("Thanks for your vote!", EndOfChapter.instance.textThanks.text);
                 Assert.True(EndOfChapter.instance.btnNextChapter.activeSelf);
 
-                game.Do("do EndOfChapter.BtnNextChapterClicked", 8);
+                int answers = game.Requests("chapters/current/answer/");
+                game.Do("do EndOfChapter.BtnNextChapterClicked", 0.1f);
+                game.TapAsGameplayEnters();
+                Assert.Equal(answers, game.Requests("chapters/current/answer/"));
                 Assert.Equal(1, game.Requests("PUT chapters/2/start"));
                 game.Advance(5);
                 Assert.Equal(1, game.Requests("GET sms/2"));
                 var bubbles = GamePlayPhoneSMS.instance.container.GetComponentsInChildren<SMSView>();
                 Assert.Equal(new[] { "Are you coming tonight?", "Yes, at nine.", "Don't be late.", "Where are you?" }, bubbles.Select(b => b.textMessage.text));
                 Assert.Equal("On my way", GamePlayPhoneSMS.instance.objAnswersText[1].text);
+
+                // Chapter 3 rains; left there, chapter 1 starts with no weather.
+                game.PlayToEndOfChapter();
+                game.Do("do EndOfChapter.BtnLikeClicked", 2);
+                game.Do("do EndOfChapter.BtnNextChapterClicked", 8);
+                for (int i = 0; i < 4 && !game.Shows("rain0: particles"); i++) game.Advance();
+                Assert.True(game.Shows("rain0: particles"));
+                game.Do("key Escape", 3);
+                game.Do("do DisplayChapter#1.PlayButtonClickEvent", 8);
+                Assert.True(game.Active<GamePlayScreen>());
+                Assert.False(game.Shows("rain0: particles"));
             }
         }
     }

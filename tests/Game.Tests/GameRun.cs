@@ -103,6 +103,14 @@ namespace Game.Tests
             Do("tap", seconds);
         }
 
+        /// <summary>Waits for the chapter title screen to give way to gameplay, then taps at once, during the background's fade.</summary>
+        public void TapAsGameplayEnters()
+        {
+            for (int i = 0; i < 300 && !Active<ChapterTitleScreen>(); i++) EngineHost.Step();
+            for (int i = 0; i < 300 && Active<ChapterTitleScreen>(); i++) EngineHost.Step();
+            Do("tap", 4);
+        }
+
         /// <summary>From the chapters screen: plays the current chapter up to its first scene.</summary>
         public void StartChapter()
         {

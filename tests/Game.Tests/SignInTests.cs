@@ -75,7 +75,12 @@ namespace Game.Tests
         {
             using (var game = new GameRun())
             {
-                game.AsGuest();
+                // The sign-in screen, once opened, does not answer the sign-up's Facebook profile.
+                game.Run(4);
+                game.Do("do TitleScreen.LoginClickEvent");
+                game.Do("do LoginScreen.CloseClickEvent");
+                game.Do("do TitleScreen.PlayNowClickEvent", 3);
+                int guest = GameManager.instance.getGameData().GetAvatarId();
                 game.Do("do ChapterScreen.SettingsButtonClickEvent");
                 game.Do("do SettingsScreen.MyAccountClickEvent", 2);
                 game.Do("do MyAccountScreen.DontHaveWelsanoClickEvent", 2);
@@ -83,16 +88,33 @@ namespace Game.Tests
                 var register = game.Server.Bodies.Single(b => b.route == "POST auth/facebook/register").body;
                 Assert.Contains(Facebook.Unity.FB.StandInUserId, register);
                 Assert.Contains(Facebook.Unity.FB.StandInEmail, register);
+                Assert.Equal(0, game.Requests("PUT auth/facebook"));
+                Assert.Equal(guest, GameManager.instance.getGameData().GetAvatarId());
                 Assert.True(game.Active<ChapterScreen>());
 
+                // Signed in again after each log-out.
+                for (int n = 1; n <= 2; n++)
+                {
+                    game.Do("do ChapterScreen.SettingsButtonClickEvent");
+                    game.Do("do SettingsScreen.LogoutClickEvent", 4);
+                    Assert.True(game.Active<TitleScreen>());
+                    game.Do("do TitleScreen.LoginClickEvent");
+                    game.Do("do LoginScreen.LoginWithFacebookClickEvent", 3);
+                    Assert.Equal(n, game.Requests("PUT auth/facebook"));
+                    Assert.True(game.Active<ChapterScreen>());
+                    Assert.False(GameManager.instance.getGameData().IsGuestUser);
+                }
+
+                // A second sign-up in the session is answered too.
                 game.Do("do ChapterScreen.SettingsButtonClickEvent");
                 game.Do("do SettingsScreen.LogoutClickEvent", 4);
-                Assert.True(game.Active<TitleScreen>());
-                game.Do("do TitleScreen.LoginClickEvent");
-                game.Do("do LoginScreen.LoginWithFacebookClickEvent", 3);
-                Assert.Equal(1, game.Requests("PUT auth/facebook"));
+                game.Do("do TitleScreen.PlayNowClickEvent", 3);
+                game.Do("do ChapterScreen.SettingsButtonClickEvent");
+                game.Do("do SettingsScreen.MyAccountClickEvent", 2);
+                game.Do("do MyAccountScreen.DontHaveWelsanoClickEvent", 2);
+                game.Do("do SignupWelsanoAccount.SignUpWithFacebookClickEvent", 3);
+                Assert.Equal(2, game.Requests("POST auth/facebook/register"));
                 Assert.True(game.Active<ChapterScreen>());
-                Assert.False(GameManager.instance.getGameData().IsGuestUser);
             }
         }
 
