@@ -5,8 +5,5 @@
 public enum Screens
 {
     Ourgames = GameManager.GAMESTATE_SPLASH,
-    Title = GameManager.GAMESTATE_TITLE,
-    MainMenu = GameManager.GAMESTATE_CHAPTERS,
-    ChapterTitle = GameManager.GAMESTATE_CHAPTER_TITLE,
-    GamePlay = GameManager.GAMESTATE_INGAMEPLAY
+    MainMenu = GameManager.GAMESTATE_CHAPTERS
 }

@@ -26,7 +26,6 @@ namespace poco
         public class SessionAvatar
         {
             public int id;
-            public string name;
             public int chapter_id;
             public int energy_daily;
             public int energy_premium;

@@ -29,7 +29,6 @@ namespace DG.Tweening
         internal Ease ease = Ease.OutQuad;
         internal TweenCallback onComplete;
         internal bool owned, started, complete;
-        public bool IsComplete() { return complete; }
 
         protected Tween(float duration)
         {

@@ -20,9 +20,6 @@ namespace GameServer
             public int id;
             public string email, password, facebookId, adId, username;
             public bool guest;
-            public int nameChanges;
-            // The first change of name is free.
-            public int NamePrice { get { return nameChanges == 0 ? 0 : UsernamePrice; } }
             public Avatar avatar = new Avatar();
         }
 
@@ -147,7 +144,7 @@ namespace GameServer
                 case "POST auth/recover": return Recover(input);
                 case "GET support/faq": return Payload(Data("faq.json"));
                 case "POST support/contact":
-                case "POST support/report": return SupportMessage(input, Caller(request));
+                case "POST support/report": return SupportMessage(Caller(request));
                 case "GET games": return Payload(Data("games.json"));
                 case "GET bank": return Payload(Data("bank.json"));
             }
@@ -165,7 +162,7 @@ namespace GameServer
                     accounts.Remove(account);
                     foreach (string t in sessions.Where(s => s.Value == account).Select(s => s.Key).ToList()) sessions.Remove(t);
                     return new JObject { ["status"] = "success", ["errors"] = new JArray() };
-                case "GET avatars/#/username": return Success(account, new JObject { ["username"] = account.avatar.name, ["price"] = account.NamePrice.ToString() });
+                case "GET avatars/#/username": return Success(account, new JObject { ["username"] = account.avatar.name, ["price"] = UsernamePrice.ToString() });
                 case "PUT avatars/#/username": return ChangeName(account, (string)input["username"] ?? request.QueryString["username"]);
                 case "GET chapters": return Chapters(account);
                 case "PUT chapters/#/start": return StartChapter(account, int.Parse(p[1]), false);
@@ -290,8 +287,6 @@ namespace GameServer
         JObject SignUpEmail(JObject input, Account caller)
         {
             string email = ((string)input["email"] ?? "").Trim().ToLowerInvariant();
-            if (email.Length == 0 || !email.Contains("@")) return Error("Please enter a valid e-mail.");
-            if (((string)input["password"] ?? "").Length < 4) return Error("The password must have at least 4 characters.");
             if (accounts.Any(x => x.email == email)) return Error("This e-mail is already taken.");
             // A guest who signs up keeps its avatar and progress.
             Account a = caller != null && caller.guest ? caller : NewAccount(false);
@@ -328,19 +323,14 @@ namespace GameServer
         JObject ChangeName(Account a, string name)
         {
             if (string.IsNullOrWhiteSpace(name)) return Error("The name can't be empty.");
-            int price = a.NamePrice;
-            if (a.avatar.energyPremium < price) return Error("Changing your name costs " + price + " premium energy.");
-            a.avatar.energyPremium -= price;
-            a.nameChanges++;
+            if (a.avatar.energyPremium < UsernamePrice) return Error("Changing your name costs " + UsernamePrice + " premium energy.");
+            a.avatar.energyPremium -= UsernamePrice;
             a.username = a.avatar.name = name.Trim();
-            return Success(a, new JObject { ["username"] = a.username, ["price"] = a.NamePrice.ToString() });
+            return Success(a, new JObject { ["username"] = a.username, ["price"] = UsernamePrice.ToString() });
         }
 
-        JObject SupportMessage(JObject input, Account caller)
+        JObject SupportMessage(Account caller)
         {
-            string email = (string)input["email"];
-            if (string.IsNullOrEmpty(email) || !email.Contains("@")) return Error("Please enter a valid e-mail.");
-            if (((string)input["message"] ?? "").Length <= 80) return Error("Your message is too short.");
             var answer = new JObject { ["message"] = "Thank you, we received your message." };
             return caller != null ? Success(caller, answer) : Payload(answer);
         }

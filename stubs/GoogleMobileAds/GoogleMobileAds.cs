@@ -2,7 +2,6 @@
 // loaded on the next frame; a shown interstitial reports closed; a shown rewarded video reports its
 // reward, then closed; native ads report loaded. Each show and consent call is printed.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
@@ -14,75 +13,56 @@ namespace GoogleMobileAds.Api
 
     public class AdRequest
     {
-        public Dictionary<string, string> Extras { get; private set; }
         public class Builder
         {
-            readonly Dictionary<string, string> extras = new Dictionary<string, string>();
-            public Builder AddExtra(string key, string value) { extras[key] = value; return this; }
-            public AdRequest Build() { return new AdRequest { Extras = new Dictionary<string, string>(extras) }; }
+            public Builder AddExtra(string key, string value) { return this; }
+            public AdRequest Build() { return new AdRequest(); }
         }
     }
 
-    public class Reward : EventArgs
-    {
-        public string Type { get; set; }
-        public double Amount { get; set; }
-    }
-
+    public class Reward : EventArgs { }
     public class AdFailedToLoadEventArgs : EventArgs { public string Message { get; set; } }
     public class UnifiedNativeAd { public string AdUnitId { get; internal set; } }
     public class UnifiedNativeAdEventArgs : EventArgs { public UnifiedNativeAd nativeAd { get; set; } }
 
-    public class InterstitialAd
+    /// <summary>An interstitial or a rewarded video: loads on the next frame, shows once a load, then reports closed.</summary>
+    public abstract class FullScreenAd
     {
-        readonly string adUnitId;
+        protected string adUnitId;
         bool loaded;
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<EventArgs> OnAdClosed;
-        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
-        public void LoadAd(AdRequest request)
-        {
-            EngineHost.NextFrame(() => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); });
-        }
+        protected void Load() { EngineHost.NextFrame(() => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }); }
         public bool IsLoaded() { return loaded; }
+        protected abstract string Kind { get; }
+        protected virtual void Watched() { }
         public void Show()
         {
             if (!loaded) return;
             loaded = false;
-            EngineHost.Print("Ad shown: interstitial " + adUnitId);
-            EngineHost.NextFrame(() => OnAdClosed?.Invoke(this, EventArgs.Empty));
+            EngineHost.Print("Ad shown: " + Kind + " " + adUnitId);
+            EngineHost.NextFrame(() => { Watched(); OnAdClosed?.Invoke(this, EventArgs.Empty); });
         }
-        public void Destroy() { loaded = false; }
     }
 
-    public class RewardBasedVideoAd
+    public class InterstitialAd : FullScreenAd
+    {
+        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+        protected override string Kind { get { return "interstitial"; } }
+        public void LoadAd(AdRequest request) { Load(); }
+        public void Destroy() { }
+    }
+
+    public class RewardBasedVideoAd : FullScreenAd
     {
         static RewardBasedVideoAd instance = new RewardBasedVideoAd();
         internal static void Reset() { instance = new RewardBasedVideoAd(); }
         public static RewardBasedVideoAd Instance { get { return instance; } }
-        string adUnitId;
-        bool loaded;
-        public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<Reward> OnAdRewarded;
-        public event EventHandler<EventArgs> OnAdClosed;
-        public void LoadAd(AdRequest request, string adUnitId)
-        {
-            this.adUnitId = adUnitId;
-            EngineHost.NextFrame(() => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); });
-        }
-        public bool IsLoaded() { return loaded; }
-        public void Show()
-        {
-            if (!loaded) return;
-            loaded = false;
-            EngineHost.Print("Ad shown: rewarded video " + adUnitId);
-            EngineHost.NextFrame(() =>
-            {
-                OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 });
-                OnAdClosed?.Invoke(this, EventArgs.Empty);
-            });
-        }
+        protected override string Kind { get { return "rewarded video"; } }
+        public void LoadAd(AdRequest request, string adUnitId) { this.adUnitId = adUnitId; Load(); }
+        protected override void Watched() { OnAdRewarded?.Invoke(this, new Reward()); }
     }
 
     public class AdLoader

@@ -7,7 +7,7 @@ namespace UnityStandardAssets.ImageEffects
     public class PostEffectsBase : MonoBehaviour { }
     public class Grayscale : PostEffectsBase { }
     public class SepiaTone : PostEffectsBase { }
-    public class ColorCorrectionCurves : PostEffectsBase { public float saturation = 1f; }
+    public class ColorCorrectionCurves : PostEffectsBase { }
     public class VignetteAndChromaticAberration : PostEffectsBase { public float intensity; }
     public class BlurOptimized : PostEffectsBase { public float blurSize = 3f; public int blurIterations = 2; }
     public class BloomOptimized : PostEffectsBase { public float intensity = 0.75f; }

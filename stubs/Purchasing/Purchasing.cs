@@ -9,10 +9,10 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum ProductType { Consumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseFailureReason { UserCancelled, PaymentDeclined }
+    public enum InitializationFailureReason { PurchasingUnavailable }
 
     public static class BillingStandIn
     {
@@ -24,7 +24,6 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id { get; internal set; }
-        public ProductType type { get; internal set; }
     }
 
     public class ProductMetadata
@@ -41,14 +40,12 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; internal set; } = true;
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
     public class ProductCollection
     {
         internal readonly List<Product> list = new List<Product>();
         public Product WithID(string id) { return list.FirstOrDefault(p => p.definition.id == id); }
-        public Product[] all { get { return list.ToArray(); } }
     }
 
     public class PurchaseEventArgs
@@ -63,7 +60,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IStoreListener
@@ -86,7 +82,7 @@ namespace UnityEngine.Purchasing
         public static ConfigurationBuilder Instance(IPurchasingModule module, params IPurchasingModule[] others) { return new ConfigurationBuilder(); }
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition { id = id, type = type });
+            products.Add(new ProductDefinition { id = id });
             return this;
         }
     }
@@ -106,7 +102,6 @@ namespace UnityEngine.Purchasing
                 listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
             });
         }
-        public void ConfirmPendingPurchase(Product product) { }
     }
 
     public static class UnityPurchasing

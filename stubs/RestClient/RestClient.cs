@@ -93,8 +93,6 @@ namespace Proyecto26
     {
         public long StatusCode { get; private set; }
         public string ServerMessage { get; private set; }
-        public bool IsHttpError { get { return StatusCode >= 400; } }
-        public bool IsNetworkError { get { return StatusCode == 0; } }
         public RequestException(string message, long statusCode, string serverMessage) : base(message)
         {
             StatusCode = statusCode;

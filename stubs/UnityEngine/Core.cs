@@ -211,15 +211,8 @@ namespace UnityEngine
                 return string.IsNullOrEmpty(p) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GameClient") : p;
             }
         }
-        /// <summary>The StreamingAssets folder (GAME_STREAMING_ASSETS, default: StreamingAssets beside the program).</summary>
-        public static string streamingAssetsPath
-        {
-            get
-            {
-                string p = Environment.GetEnvironmentVariable("GAME_STREAMING_ASSETS");
-                return string.IsNullOrEmpty(p) ? Path.Combine(AppContext.BaseDirectory, "StreamingAssets") : p;
-            }
-        }
+        /// <summary>The StreamingAssets folder beside the program.</summary>
+        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         public static string version = "1.0.0";
         public static string identifier = "com.example.chatstory";
         public static void OpenURL(string url) { EngineHost.Print("OpenURL: " + url); }

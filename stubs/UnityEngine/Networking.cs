@@ -9,44 +9,39 @@ namespace UnityEngine
 {
     public class AsyncOperation
     {
-        public bool isDone { get; internal set; }
         public event Action<AsyncOperation> completed;
-        internal void Complete() { isDone = true; completed?.Invoke(this); }
+        internal void Complete() { completed?.Invoke(this); }
     }
 }
 
 namespace UnityEngine.Networking
 {
-    public enum AudioType { UNKNOWN, WAV, OGGVORBIS, MPEG }
+    public enum AudioType { UNKNOWN }
 
     public class DownloadHandler
     {
         public byte[] data { get; internal set; }
-        public string text { get { return data == null ? null : System.Text.Encoding.UTF8.GetString(data); } }
     }
 
     public class DownloadHandlerAudioClip : DownloadHandler
     {
         internal string url;
-        public AudioClip audioClip { get { return data == null ? null : AudioClip.FromFile(new Uri(url).AbsolutePath); } }
-        public static AudioClip GetContent(UnityWebRequest www) { return (www.downloadHandler as DownloadHandlerAudioClip)?.audioClip; }
+        public static AudioClip GetContent(UnityWebRequest www)
+        {
+            return www.downloadHandler is DownloadHandlerAudioClip d && d.data != null ? AudioClip.FromFile(new Uri(d.url).AbsolutePath) : null;
+        }
     }
 
-    public class UnityWebRequestAsyncOperation : AsyncOperation { public UnityWebRequest webRequest { get; internal set; } }
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
-        public string url { get; private set; }
-        public string method { get; private set; }
-        public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
-        public long responseCode { get; private set; }
+        public enum Result { Success, ConnectionError, ProtocolError }
+        readonly string url, method;
+        public DownloadHandler downloadHandler { get; internal set; } = new DownloadHandler();
         public string error { get; private set; }
         public Result result { get; private set; }
-        public bool isDone { get; private set; }
-        public bool isNetworkError { get { return result == Result.ConnectionError; } }
-        public bool isHttpError { get { return result == Result.ProtocolError; } }
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET"); }
@@ -54,14 +49,13 @@ namespace UnityEngine.Networking
         /// <summary>Sends the request now; its answer is handed over on the next frame.</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            var op = new UnityWebRequestAsyncOperation { webRequest = this };
+            var op = new UnityWebRequestAsyncOperation();
             Task<(long, byte[], string)> task = Fetch();
             EngineHost.WhenDone(task, () =>
             {
                 (long code, byte[] body, string err) = task.IsFaulted ? (0L, null, task.Exception.InnerException.Message) : task.Result;
-                responseCode = code; error = err; downloadHandler.data = err == null ? body : null;
+                error = err; downloadHandler.data = err == null ? body : null;
                 result = err == null ? Result.Success : code >= 400 ? Result.ProtocolError : Result.ConnectionError;
-                isDone = true;
                 op.Complete();
             });
             return op;
@@ -80,8 +74,6 @@ namespace UnityEngine.Networking
                 return (code, body, code >= 400 ? "HTTP/1.1 " + code + " " + response.ReasonPhrase : null);
             }
         }
-
-        public void Dispose() { }
     }
 
     public static class UnityWebRequestMultimedia

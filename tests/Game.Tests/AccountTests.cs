@@ -18,16 +18,21 @@ namespace Game.Tests
                 MyAccountScreen account = MyAccountScreen.instance;
                 Assert.Equal("Your avatar id <b>1</b>\n\nVersion <b>1.0.0</b>", account.textMyInformation.text);
                 Assert.Equal("Player1", account.inputFieldUserName.text);
-                Assert.Equal("Change your name for 0 premium energy", account.textChangeNameInformation.text);
+                Assert.Equal("Change your name for 2 premium energy", account.textChangeNameInformation.text);
                 Assert.Contains("  mergeAccountSection", game.Look());
 
                 game.Do("set MyAccountScreen.inputFieldUserName Anna");
                 game.Do("do MyAccountScreen.UpdateUserName inputFieldUserName", 2);
-                Assert.Equal("Anna", GameManager.instance.getGameData().UserName);
-                game.Do("set MyAccountScreen.inputFieldUserName Bob");
-                game.Do("do MyAccountScreen.UpdateUserName inputFieldUserName", 2);
                 Assert.Equal("Changing your name costs 2 premium energy.", game.PopupText);
                 game.Do("do PopupScreen.OkayClickEvent", 3);
+                // The random chest gives this player 2 premium energy.
+                game.Do("do MenuScreen.FreeApClickEvent", 2);
+                game.Do("do FreeApScreen.OpenSafeWinsClickEvent", 6);
+                game.Do("do MyAccountScreen.UpdateUserName inputFieldUserName", 2);
+                Assert.Equal("Anna", GameManager.instance.getGameData().UserName);
+                Assert.Equal("0", MenuScreen.instance.txtEnergyPremium.text);
+                Assert.Equal("Done", game.PopupText);
+                game.Do("do PopupScreen.OkayClickEvent");
 
                 game.Do("do MyAccountScreen.AlreadyWelsanoAccountClickEvent");
                 Assert.True(game.Active<LoginScreen>());

@@ -152,10 +152,10 @@ namespace Game.Tests
 
         public void Dispose()
         {
-            if (ownsData)
-                Server.Dispose();
-            if (ownsData)
-                try { Directory.Delete(DataPath, true); } catch (Exception) { }
+            if (!ownsData)
+                return;
+            Server.Dispose();
+            try { Directory.Delete(DataPath, true); } catch (Exception) { }
         }
     }
 }

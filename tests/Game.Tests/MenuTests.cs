@@ -48,7 +48,7 @@ namespace Game.Tests
                 game.Do("do ChapterScreen.MenuButtonClickEvent");
                 Assert.True(game.Active<MenuScreen>());
                 Assert.Equal(0f, ((RectTransform)MenuScreen.instance.transform).anchoredPosition.x);
-                Assert.Equal("20/5", MenuScreen.instance.txtEnergy.text);
+                Assert.Equal("20/20", MenuScreen.instance.txtEnergy.text);
                 Assert.Equal(1f, MenuScreen.instance.imgEnergyFillBar.fillAmount);
                 game.Do("do MenuScreen.MenuScreenClickEvent");
                 Assert.False(game.Active<MenuScreen>());
@@ -115,7 +115,8 @@ namespace Game.Tests
                 game.Do("do FreeApScreen.OpenDailyEarningClickEvent", 10);
                 Assert.True(game.Printed("Ad shown: rewarded video"));
                 Assert.Equal(1, game.Requests("rewards/daily/open"));
-                Assert.Equal("25/5", MenuScreen.instance.txtEnergy.text);
+                Assert.Equal("40/20", MenuScreen.instance.txtEnergy.text);
+                Assert.Equal(1f, MenuScreen.instance.imgEnergyFillBar.fillAmount);
                 Assert.True(RateUs.SharedInstance.gameObject.activeSelf);
                 game.Do("do RateUs.OnLaterClickEvent");
                 game.Do("do FreeApScreen.LoadDailyReward", 2);
@@ -123,7 +124,7 @@ namespace Game.Tests
 
                 game.Do("do FreeApScreen.OpenSafeWinsClickEvent", 6);
                 Assert.Equal(1, game.Requests("rewards/chest/open"));
-                Assert.Equal("27/5", MenuScreen.instance.txtEnergy.text);
+                Assert.Equal("42/20", MenuScreen.instance.txtEnergy.text);
                 Assert.Contains(Object.FindObjectsOfType(typeof(RandomRewardView), true).Cast<RandomRewardView>(), r => r.GetComponentsInChildren<UnityEngine.UI.Text>(true).Any(t => t.text == "x2"));
             }
         }

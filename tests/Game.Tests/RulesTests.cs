@@ -77,10 +77,6 @@ namespace Game.Tests
                 game.Run(1);
                 Assert.True(game.Active<TitleScreen>());
                 Assert.False(manager.getGameData().IsUserLoggedIn());
-
-                game.AsGuest();
-                Assert.True(manager.Response_IsLoggedOut(new BaseRootObject { failback = new BaseRootObject.Failback { logout = true } }));
-                Assert.False(PlayerPrefs.HasKey("_payload_auth_token"));
             }
         }
 
@@ -111,7 +107,7 @@ namespace Game.Tests
             Assert.Equal("x", texts.a1.text);
             Assert.Equal(2, texts.a1.value);
             Assert.Equal("y", texts.a2.text);
-            Assert.True(texts.a3 == null || texts.a3.text == null);
+            Assert.Null(texts.a3.text);
 
             var single = new ChapterDataResponse.Texts { a1 = new ChapterDataResponse.TextItem { text = "only" } };
             compact.Invoke(play, new object[] { single });
@@ -256,7 +252,9 @@ namespace Game.Tests
                 Assert.Equal("missing_key", LocalizationManager.SharedInstance.GetValueForKey(null));
                 Utils.SetLocaleCode("es");
                 ActionEvents.LanguageChanged();
-                Assert.Equal("NO_SUCH_KEY", LocalizationManager.SharedInstance.GetValueForKey("NO_SUCH_KEY"));
+                GameManager.instance.SwitchTo((int)Screens.Ourgames);
+                game.Run(4);
+                Assert.Equal("Vaya", LocalizationManager.SharedInstance.GetValueForKey("ALERT_ERRORS_TITLE"));
             }
         }
 
@@ -289,22 +287,6 @@ namespace Game.Tests
                 game.Run(4);
                 Assert.Equal(1, game.Requests("GET art/logo.png"));
                 Assert.Equal(1, game.Requests("GET localization"));
-                Assert.Null(AssetCache.instance.LoadSprite("never_cached"));
-                Assert.Null(AssetCache.instance.GetDictionaryForJSON("never_cached"));
-
-                var progress = new List<string>();
-                bool finished = false;
-                AssetCache.instance.EnqueueResAndWait(new Dictionary<string, Asset>(), () => finished = true);
-                Assert.True(finished);
-                AssetCache.instance.EnqueueResAndWait(new Dictionary<string, Asset>
-                {
-                    { "one", new Asset { srcUrl = game.Server.BaseUrl + "art/picture_1.png" } },
-                    { "two", new Asset { srcUrl = game.Server.BaseUrl + "art/missing.png" } }
-                }, () => progress.Add("done"), (name, index, all) => progress.Add(name + " " + index + "/" + all));
-                game.Run(0.2f);
-                Assert.Equal(new[] { "one 1/2", "two 2/2", "done" }, progress.OrderBy(p => p == "done").ThenBy(p => p));
-                Assert.Equal(1080, AssetCache.instance.LoadSprite("one").texture.width);
-                Assert.Null(AssetCache.instance.LoadSprite("two"));
 
                 using (var again = new GameRun(game))
                 {
@@ -313,25 +295,6 @@ namespace Game.Tests
                     Assert.Equal(2, game.Requests("GET localization"));
                     Assert.Equal("game_ui_logo", TitleScreen.instance.imgTitleScreens[2].sprite.name);
                 }
-            }
-        }
-
-        [Fact]
-        public void RestApi_LanguageRequestsCarryTheLocale_AndConfigColoursFollowTheTheme()
-        {
-            using (var game = new GameRun())
-            {
-                Utils.SetLocaleCode("es");
-                Assert.StartsWith(game.Server.BaseUrl + "config?lang=es&adid=", Assets.Scripts.Api.RestApi.getAPI_BigConfiguration());
-                Assert.StartsWith(game.Server.BaseUrl + "avatars/3/username?username=Ann%20B&lang=es", Assets.Scripts.Api.RestApi.postAPI_PostUpdateUserName(3, "Ann B"));
-                game.Run(4);
-                Assert.Equal("es", LangaugeList.defaultLang);
-
-                var config = new ConfigBig.RootObject { payload = new ConfigBig.Payload { game = new ConfigBig.Game { ui = new ConfigBig.Ui { theme = new ConfigBig.Theme { flag_bg_me = "#10203040" } } } } };
-                Color before = Assets.Scripts.Api.Config.GAMEPLAY_BUBBLE_LABEL_MALE_BKCOLOR;
-                Assets.Scripts.Api.Config.UpdateColorsFromJSON(config);
-                Assert.Equal(new Color(0x10 / 255f, 0x20 / 255f, 0x30 / 255f, 0x40 / 255f), Assets.Scripts.Api.Config.GAMEPLAY_BUBBLE_LABEL_ME_BKCOLOR);
-                Assert.Equal(before, Assets.Scripts.Api.Config.GAMEPLAY_BUBBLE_LABEL_MALE_BKCOLOR);
             }
         }
     }

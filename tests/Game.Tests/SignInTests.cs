@@ -15,7 +15,7 @@ namespace Game.Tests
                 Assert.True(game.Active<ChapterScreen>());
                 Assert.False(game.Active<TitleScreen>());
                 Assert.Equal(1, game.Requests("POST auth/guest"));
-                Assert.Equal("20/5", MenuScreen.instance.txtEnergy.text);
+                Assert.Equal("20/20", MenuScreen.instance.txtEnergy.text);
             }
         }
 

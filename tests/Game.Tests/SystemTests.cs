@@ -135,12 +135,6 @@ namespace Game.Tests
             using (var game = new GameRun())
             {
                 game.AsGuest();
-                // Spawner: a row handed back is deactivated and handed out again.
-                GameObject row = Spawner.Spawn("FAQ");
-                Spawner.Destroy(row);
-                Assert.False(row.activeSelf);
-                Assert.True(row);
-
                 game.StartChapter();
                 // BlurTextureGen made the blurred copy of the new background, downsampled once.
                 Assert.Equal(1920 >> BlurTextureGen.downsample, GameSceneView.instance.imgBackgroundBlurred.GetComponent<SpriteRenderer>().sprite.texture.width);

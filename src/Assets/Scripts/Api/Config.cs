@@ -1,27 +1,20 @@
-using System;
 using UnityEngine;
 
 namespace Assets.Scripts.Api
 {
     /// <summary>
-    /// Build settings and the gameplay colours. IS_DEV_MODE is read from the GAME_DEV_MODE
-    /// environment variable ("true" or "1"), off by default; the colours start at the game's own
-    /// and follow the server theme once the config is loaded.
+    /// Build settings and the gameplay colours. IS_DEV_MODE is off in the release build; the colours
+    /// start at the game's own and follow the server theme once the config is loaded.
     /// </summary>
     public static class Config
     {
-        public static readonly bool IS_DEV_MODE = IsSet(Environment.GetEnvironmentVariable("GAME_DEV_MODE"));
+        public const bool IS_DEV_MODE = false;
 
         public static Color CHAPTER_TITLE_OVERLAY_COLOR = new Color(0f, 0f, 0f, 0.5f);
         public static Color GAMEPLAY_BUBBLE_LABEL_ME_BKCOLOR = new Color(0.2f, 0.6f, 0.2f, 1f);
         public static Color GAMEPLAY_BUBBLE_LABEL_MALE_BKCOLOR = new Color(0.2f, 0.4f, 0.8f, 1f);
         public static Color GAMEPLAY_BUBBLE_LABEL_FEMALE_BKCOLOR = new Color(0.8f, 0.3f, 0.6f, 1f);
         public static Color GAMEPLAY_BUBBLE_LABEL_TEXT_COLOR = Color.white;
-
-        static bool IsSet(string value)
-        {
-            return value == "1" || string.Equals(value, "true", StringComparison.OrdinalIgnoreCase);
-        }
 
         /// <summary>
         /// The label colours come from the theme's flag_* fields and the title overlay from
