@@ -33,7 +33,11 @@ public class DisplayOurGame : MonoBehaviour {
 				{resNameLogo, new Asset{srcUrl = item.logo,isExpirable = false, forceLocalFileName=resNameLogo}}
 			};  
 		AssetCache.instance.EnqueueResAndWait(localAssets,OnImagesLoaded);
+#if UNITY_IOS
+		url = item.store.ios;
+#else
 		url = item.store.android;
+#endif
 	}
 
 	/// <summary>
@@ -42,17 +46,24 @@ public class DisplayOurGame : MonoBehaviour {
 	void OnImagesLoaded()
 	{
 		string resName = "promote_ui_back_" + Path.GetFileName(imageUrl);
-		// Background ratio is height over width, while the logo below uses width over height.
-		aspectRatio.aspectRatio = (float)AssetCache.instance.LoadSprite(resName).texture.height / (float)AssetCache.instance.LoadSprite(resName).texture.width;
-		imgGameBg.sprite = AssetCache.instance.LoadSprite(resName);
+		// Background and logo ratios are both width over height; an image that is not cached is
+		// left out.
+		if (AssetCache.instance.LoadSprite(resName) != null)
+		{
+			aspectRatio.aspectRatio = (float)AssetCache.instance.LoadSprite(resName).texture.width / (float)AssetCache.instance.LoadSprite(resName).texture.height;
+			imgGameBg.sprite = AssetCache.instance.LoadSprite(resName);
+		}
 	
 		string resNameLogo = "promote_ui_logo_" + Path.GetFileName(logoUrl);
-		aspectRatioLogo.aspectRatio = (float)AssetCache.instance.LoadSprite(resNameLogo).texture.width / (float)AssetCache.instance.LoadSprite(resNameLogo).texture.height;
-		imgGameLogo.sprite = AssetCache.instance.LoadSprite(resNameLogo);
+		if (AssetCache.instance.LoadSprite(resNameLogo) != null)
+		{
+			aspectRatioLogo.aspectRatio = (float)AssetCache.instance.LoadSprite(resNameLogo).texture.width / (float)AssetCache.instance.LoadSprite(resNameLogo).texture.height;
+			imgGameLogo.sprite = AssetCache.instance.LoadSprite(resNameLogo);
+		}
     }
 
 	/// <summary>
-	/// Opens the Android store link stored by DisplayOurGameData.
+	/// Opens the store link stored by DisplayOurGameData for the platform the game was built for.
 	/// </summary>
 	public void DicoverButtonClickEvent()
 	{

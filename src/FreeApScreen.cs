@@ -291,8 +291,9 @@ public class FreeApScreen : MonoBehaviour
     }
 
     /// <summary>
-    /// Ignored until the timer has loaded and reached zero. The handler is subscribed before the
-    /// video is shown so a completion event cannot be missed; it removes itself when called.
+    /// Ignored until the timer has loaded and reached zero. The handler is assigned before the
+    /// video is shown so a completion event cannot be missed, replacing one left by a video that
+    /// was skipped; it removes itself when called.
     /// </summary>
     public void OpenSafeWinsClickEvent()
     {
@@ -301,7 +302,7 @@ public class FreeApScreen : MonoBehaviour
             return;
         }
 
-        MediationManager.SharedInstance.OnRewardedVideoWatchedCompletely += OnRewardedVideoForRandomChestCompleted;
+        MediationManager.SharedInstance.OnRewardedVideoWatchedCompletely = OnRewardedVideoForRandomChestCompleted;
 
         if (nativeAdGO != null)
         {
@@ -312,6 +313,7 @@ public class FreeApScreen : MonoBehaviour
         // clicks are re-enabled when it is dismissed.
         if (!(MediationManager.SharedInstance.ShowRewardedVideo()))
         {
+            MediationManager.SharedInstance.OnRewardedVideoWatchedCompletely -= OnRewardedVideoForRandomChestCompleted;
             PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("NO_VIDEO_ADS_TITLE", false), LocalizationManager.SharedInstance.GetValueForKey("NO_VIDEO_ADS_BODY", false),
             (int button) => { if (nativeAdGO != null) { nativeAdGO.GetComponent<NativeAdView>().EnableDisableAdClicks(true); } }, true, true);
         }
@@ -326,7 +328,7 @@ public class FreeApScreen : MonoBehaviour
             return;
         }
 
-        MediationManager.SharedInstance.OnRewardedVideoWatchedCompletely += OnRewardedVideoForDailyRewardCompleted;
+        MediationManager.SharedInstance.OnRewardedVideoWatchedCompletely = OnRewardedVideoForDailyRewardCompleted;
 
         // Unlike the random chest, the daily chest still opens when no video can be shown, by
         // calling the completion handler directly.
@@ -340,7 +342,7 @@ public class FreeApScreen : MonoBehaviour
 
     /// <summary>
     /// The loading panel is hidden at the start of the response callback so it goes away on both
-    /// the error and success paths; it is not hidden when the request throws.
+    /// the error and success paths, and when the request fails.
     /// </summary>
     private void OnRewardedVideoForDailyRewardCompleted()
     {
@@ -378,7 +380,11 @@ public class FreeApScreen : MonoBehaviour
             // read from the config again there.
             StartCoroutine(ShowPreRewardAnimation(null));
         })
-        .Catch(InfoPanel.instance.ShowExceptionMessage);
+        .Catch(err =>
+        {
+            LoadingPanel.instance.EnableDisableObject(false, false);
+            InfoPanel.instance.ShowExceptionMessage(err);
+        });
 
         AnalyticsManager.SharedInstance.TrackContentEvent("show_ad", "At Daily Reward Chest Open (Video).");
     }
@@ -419,7 +425,11 @@ public class FreeApScreen : MonoBehaviour
             MenuScreen.instance.UpdatePlayerInfo(response.session.avatar.energy_daily, response.session.avatar.energy_premium);
             StartCoroutine(ShowPreRewardAnimation(response.payload.items));
         })
-        .Catch(InfoPanel.instance.ShowExceptionMessage);
+        .Catch(err =>
+        {
+            LoadingPanel.instance.EnableDisableObject(false, false);
+            InfoPanel.instance.ShowExceptionMessage(err);
+        });
 
         AnalyticsManager.SharedInstance.TrackContentEvent("show_ad", "At Random Chest Open (Video)");
     }
@@ -468,7 +478,8 @@ public class FreeApScreen : MonoBehaviour
           "y", startingPos,
           "easeType", "easeInQuad",
           "time", 0.5f,
-          "ignoretimescale", true));
+          "ignoretimescale", true,
+          "islocal", true));
 
         iTween.ValueTo(gameObject,
         iTween.Hash("from", 1,
@@ -645,6 +656,11 @@ public class FreeApScreen : MonoBehaviour
 
         yield return new WaitForSeconds(0.1f);
         ResetAnim();
+
+        if (nativeAdGO != null)
+        {
+            nativeAdGO.GetComponent<NativeAdView>().EnableDisableAdClicks(true);
+        }
 
         if (isDailyReward)
         {

@@ -117,7 +117,11 @@ public class LoginScreen : MonoBehaviour
 
             return;
         })
-        .Catch(InfoPanel.instance.ShowExceptionMessage);
+        .Catch(err =>
+        {
+            LoadingPanel.instance.EnableDisableObject(false);
+            InfoPanel.instance.ShowExceptionMessage(err);
+        });
     }
 
     // Facebook Button Click Event.

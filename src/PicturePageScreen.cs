@@ -54,7 +54,7 @@ public class PicturePageScreen : MonoBehaviour
 
         RestClient.Get<PicturePageResponse.RootObject>(options).Then(response =>
         {
-            // The loading panel is hidden on any response, but not when the promise is rejected.
+            // The loading panel is hidden on any response, and when the promise is rejected.
             LoadingPanel.instance.EnableDisableObject(false);
 
             if (GameManager.instance.Response_IsLoggedOut(response))
@@ -68,11 +68,15 @@ public class PicturePageScreen : MonoBehaviour
                 return;
             }
 
-            // Rows are appended without a reset here. Clearing relies on CloseClickEvent having
-            // run ResetData.
+            // Rows left by a response that came after the screen was closed are cleared first.
+            ResetData();
             pictureDataList = response.payload.items;
             SpawnPictureData();
-        }).Catch(err => InfoPanel.instance.ShowExceptionMessage(err));
+        }).Catch(err =>
+        {
+            LoadingPanel.instance.EnableDisableObject(false);
+            InfoPanel.instance.ShowExceptionMessage(err);
+        });
     }
 
     void SpawnPictureData()

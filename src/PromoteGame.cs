@@ -57,6 +57,7 @@ public class PromoteGame : MonoBehaviour
                 txtButtonName.text = response.payload.item.button;
                 imageUrl = response.payload.item.asset.src;
                 logoUrl = response.payload.item.logo;
+                name = response.payload.item.name;
                 // The prefixes keep the background and logo keys apart even when both files share
                 // a name. OnImagesLoaded rebuilds the same keys, so the prefixes must match, e.g.
                 // ".../banner.png" becomes "promote_ui_back_banner.png".
@@ -65,7 +66,11 @@ public class PromoteGame : MonoBehaviour
                { "promote_ui_back_"+Path.GetFileName(imageUrl),new Asset{ srcUrl= response.payload.item.asset.src }},
                 {"promote_ui_logo_"+Path.GetFileName(logoUrl),new Asset{ srcUrl= response.payload.item.logo}}
             };
+#if UNITY_IOS
+                url = response.payload.item.store.ios;
+#else
                 url = response.payload.item.store.android;
+#endif
 
                 AssetCache.instance.EnqueueResAndWait(fileList, OnImagesLoaded);
             }).Catch(err =>
@@ -75,7 +80,8 @@ public class PromoteGame : MonoBehaviour
         }
     }
     /// <summary>
-    /// This overload also records the name that the tap event sends to analytics.
+    /// Like the server-request overload, this records the name that the tap event sends to
+    /// analytics.
     /// </summary>
     public void DisplayPromoteData(ChaptersGroupResponse.Promote promoteData)
     {
@@ -89,7 +95,11 @@ public class PromoteGame : MonoBehaviour
                { "promote_ui_back_"+Path.GetFileName(imageUrl),new Asset{ srcUrl= promoteData.item.asset.src }},
                 {"promote_ui_logo_"+Path.GetFileName(logoUrl),new Asset{ srcUrl= promoteData.item.logo}}
             };
+#if UNITY_IOS
+        url = promoteData.item.store.ios;
+#else
         url = promoteData.item.store.android;
+#endif
 
         AssetCache.instance.EnqueueResAndWait(fileList, OnImagesLoaded);
     }
@@ -98,9 +108,14 @@ public class PromoteGame : MonoBehaviour
     {
         string imgKey = "promote_ui_back_" + Path.GetFileName(imageUrl);
 
-        // The background ratio is height over width, e.g. a 1080x1920 texture gives 1.78.
-        aspectRatio.aspectRatio = ((float)AssetCache.instance.LoadSprite(imgKey).texture.height / (float)AssetCache.instance.LoadSprite(imgKey).texture.width);
-        imgBg.sprite = AssetCache.instance.LoadSprite(imgKey);
+        Sprite imgBgSprite = AssetCache.instance.LoadSprite(imgKey);
+        // The background ratio is width over height, as for the logo, e.g. a 1080x1920 texture
+        // gives 0.5625. A background that is not cached keeps the earlier one.
+        if (imgBgSprite != null)
+        {
+            aspectRatio.aspectRatio = ((float)imgBgSprite.texture.width / (float)imgBgSprite.texture.height);
+            imgBg.sprite = imgBgSprite;
+        }
 
         string imgKeyLogo = "promote_ui_logo_" + Path.GetFileName(logoUrl);
 
@@ -117,7 +132,7 @@ public class PromoteGame : MonoBehaviour
     public void DicoverButtonClickEvent()
     {
         ThirdParty.Analytics.AnalyticsManager.SharedInstance.TrackContentEvent("tap_promote", name);
-        // Only the Android store link is read from the data, so this opens it on every platform.
+        // The store link of the platform the game was built for.
         Application.OpenURL(url);
     }
 }

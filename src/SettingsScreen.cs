@@ -44,7 +44,7 @@ public class SettingsScreen : MonoBehaviour
         }
         else
         {
-            rectTransform.DOAnchorPosY(0f, 0.3f).SetEase(Ease.InQuad);
+            rectTransform.DOAnchorPosY(hiddenPosition.y, 0.3f).SetEase(Ease.InQuad);
             // The 0.45 s delay outlasts the 0.3 s tween, so the slide finishes before the object
             // is turned off.
             Invoke("WaitAndDisable", 0.45f);

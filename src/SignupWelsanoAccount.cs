@@ -83,7 +83,7 @@ public class SignupWelsanoAccount : MonoBehaviour
         else
         {
             // The loading panel stays up until the response arrives and is hidden first in the
-            // handler.
+            // handler, or when the request fails.
             LoadingPanel.instance.EnableDisableObject(true, true);
 
             RequestHelper currentRequest = new RequestHelper
@@ -124,7 +124,11 @@ public class SignupWelsanoAccount : MonoBehaviour
                     PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("ERROR"), response.errors[0], this, true, true);
                 }
 
-            }).Catch(InfoPanel.instance.ShowExceptionMessage);
+            }).Catch(err =>
+            {
+                LoadingPanel.instance.EnableDisableObject(false, false);
+                InfoPanel.instance.ShowExceptionMessage(err);
+            });
         }
     }
 
@@ -245,7 +249,11 @@ public class SignupWelsanoAccount : MonoBehaviour
             {
                 InfoPanel.instance.ShowErrorMessage("SHOW THE ERROR MESSAGE TO USER!!!");
             }
-        }).Catch(InfoPanel.instance.ShowExceptionMessage);
+        }).Catch(err =>
+        {
+            LoadingPanel.instance.EnableDisableObject(false, false);
+            InfoPanel.instance.ShowExceptionMessage(err);
+        });
     }
 
     private void Update()

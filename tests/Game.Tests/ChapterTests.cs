@@ -20,6 +20,7 @@ namespace Game.Tests
                 Assert.True(Tile(1).imgLock.activeSelf);
                 Assert.Equal("The Message", ChapterScreen.instance.txtChapterDesc2TopPanel.text);
                 Assert.Equal("Play now", PromoteGame.instance.txtButtonName.text);
+                Assert.Equal(1080f / 600f, PromoteGame.instance.aspectRatio.aspectRatio, 3);
                 Assert.True(ChapterScreen.instance.chestAnimation.activeSelf);
 
                 game.Do("do DisplayChapter#2.LockedChapterClickEvent");

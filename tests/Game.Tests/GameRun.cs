@@ -64,6 +64,12 @@ namespace Game.Tests
 
         public void Run(float seconds) { EngineHost.Run(seconds); }
 
+        /// <summary>Cuts the game off from the server (its address becomes a loopback port nobody listens on), or joins it again.</summary>
+        public void Offline(bool off)
+        {
+            Environment.SetEnvironmentVariable(Assets.Scripts.Api.RestApi.SERVER_URL_VARIABLE, off ? "http://127.0.0.1:" + FreePort() + "/" : Server.BaseUrl);
+        }
+
         /// <summary>Runs a player command (do, set, key, tap) and lets the game answer.</summary>
         public void Do(string command, float seconds = 1f)
         {

@@ -146,6 +146,7 @@ namespace Game.Tests
                 var rows = Object.FindObjectsOfType(typeof(DisplayOurGame)).Cast<DisplayOurGame>().ToList();
                 Assert.Equal(2, rows.Count);
                 Assert.Equal("promote_ui_back_game_one_bg.png", rows[0].imgGameBg.sprite.name);
+                Assert.Equal(1080f / 600f, rows[0].aspectRatio.aspectRatio, 3);
                 game.Do("do DisplayOurGame#2.DicoverButtonClickEvent");
                 Assert.True(game.Printed("OpenURL: https://play.google.com/store/apps/details?id=com.example.lovetexts"));
             }
@@ -161,6 +162,17 @@ namespace Game.Tests
                 game.PlayToEndOfChapter();
                 game.Do("do EndOfChapter.BtnLikeClicked", 2);
                 game.Do("do EndOfChapter.BtnBackToChaptersClicked", 3);
+                // With the server out of reach the loading panel goes away again; a list that
+                // comes after the gallery was closed leaves no rows behind.
+                game.Do("do ChapterScreen.MenuButtonClickEvent");
+                game.Offline(true);
+                game.Do("do MenuScreen.MemoriesClickEvent", 2);
+                game.Offline(false);
+                Assert.False(LoadingPanel.instance.gameObject.activeSelf);
+                game.Do("do PicturePageScreen.CloseClickEvent", 2);
+                game.Do("do ChapterScreen.MenuButtonClickEvent");
+                game.Player.Execute("do MenuScreen.MemoriesClickEvent");
+                game.Do("do PicturePageScreen.CloseClickEvent", 2);
                 game.Do("do ChapterScreen.MenuButtonClickEvent");
                 game.Do("do MenuScreen.MemoriesClickEvent", 2);
                 var pictures = Object.FindObjectsOfType(typeof(DisplayPicture)).Cast<DisplayPicture>().ToList();

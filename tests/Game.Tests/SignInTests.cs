@@ -40,6 +40,11 @@ namespace Game.Tests
                 Assert.Equal("Wrong e-mail or password.", game.PopupText);
 
                 game.Do("set LoginScreen.inputPassword secret");
+                // With the server out of reach the loading overlay goes away again.
+                game.Offline(true);
+                game.Do("do LoginScreen.SignInWithWelsanoAccountClickEvent", 2);
+                game.Offline(false);
+                Assert.False(LoadingPanel.instance.gameObject.activeSelf);
                 game.Do("do LoginScreen.SignInWithWelsanoAccountClickEvent", 3);
                 Assert.True(game.Active<ChapterScreen>());
                 Assert.Equal("You are logged in.", game.PopupText);
