@@ -23,6 +23,8 @@ public class EndOfChapter : MonoBehaviour
 
     private int score;
 
+    private Vector3 likeResultYesPosition, likeResultNoPosition;
+
     /// <summary>
     /// Before rank, both vote images show and the navigation buttons are hidden; after rank, a
     /// thanks text fades in.
@@ -33,6 +35,9 @@ public class EndOfChapter : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        // Where the vote icons stand before a vote moves one to the centre.
+        likeResultYesPosition = likeResultYes.transform.localPosition;
+        likeResultNoPosition = likeResultNo.transform.localPosition;
 		EnableDisable(false);
     }
 
@@ -54,6 +59,8 @@ public class EndOfChapter : MonoBehaviour
             score = -1;
             likeResultNo.color = Color.white;
             likeResultYes.color = Color.white;
+            likeResultNo.transform.localPosition = likeResultNoPosition;
+            likeResultYes.transform.localPosition = likeResultYesPosition;
             
             imgDlgBackground.sprite = AssetCache.instance.LoadSprite ("game_ui_back");
         }
@@ -179,13 +186,15 @@ public class EndOfChapter : MonoBehaviour
                 // Alpha is set to 0 after the fades are created, so the 1-second fades run from
                 // transparent to opaque.
                 imgBackToChapters.color = new Color(imgBackToChapters.color.r, imgBackToChapters.color.g, imgBackToChapters.color.b, 0f);
-                imgNextChapter.color = new Color(imgBackToChapters.color.r, imgBackToChapters.color.g, imgBackToChapters.color.b, 0f);
+                imgNextChapter.color = new Color(imgNextChapter.color.r, imgNextChapter.color.g, imgNextChapter.color.b, 0f);
 
             })
             .Catch(err =>
             {
                 InfoPanel.instance.ShowExceptionMessage(err);
                 LoadingPanel.instance.EnableDisableObject(false);
+                // The vote was not sent: the dialog starts over so that it can be given again.
+                EnableDisable(true);
             });
     }
 

@@ -40,14 +40,16 @@ public class GameManager : MonoBehaviour
 
         //If instance already exists and it's not this:
         else if (instance != this)
+        {
             //Then destroy this. This enforces our singleton pattern, meaning there can only ever be one instance of a GameManager.
             Destroy(gameObject);
+            return;
+        }
 
         //Sets this to not be destroyed when reloading scene
         DontDestroyOnLoad(gameObject);
 
-        // Runs even when this copy is being destroyed, replacing the existing instance's GameData
-        // with an empty one.
+        // Runs only for the instance that is kept, so its GameData starts empty once.
         instance.gameData = new GameData();
 
         BetterStreamingAssets.Initialize();

@@ -499,6 +499,8 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
             {
                 InfoPanel.instance.ShowExceptionMessage(err);
                 LoadingPanel.instance.EnableDisableObject(false);
+                // As on the error path, the player can tap or answer again to retry.
+                nextEnabled = true;
             });
     }
 
@@ -1357,14 +1359,16 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
         int si = 0; // sortedIndex
         for (int i = 0; i < 10; i++)
         {
-            // When the slot at si is empty, shift the rest down one place and test si again on the
-            // next pass without advancing it. Stop early once only empty slots remain.
+            // When the slot at si is empty, shift the rest down one place, leaving an empty last
+            // slot, and test si again on the next pass without advancing it. Stop early once only
+            // empty slots remain.
             if ((ti[si] == null) || (ti[si].text == null))
             {
                 for (int j = si; j < 9; j++)
                 {
                     ti[j] = ti[j + 1];
                 }
+                ti[9] = new ChapterDataResponse.TextItem();
 
                 bool finished = true;
                 // Si estan todos a null en la lista

@@ -467,9 +467,9 @@ public class GameSceneView : MonoBehaviour
         {
             if (animCharacter[n] != null)
             {
-                // Same framing as ZoomIn, applied with zero-length tweens. Animated figures go to
-                // -3.28 here, whereas ZoomIn sends them to -9.67.
-                animCharacter[n].transform.DOMoveY(-3.28f, 0.0f);
+                // Same framing as ZoomIn, applied with zero-length tweens: animated figures go to
+                // -9.67.
+                animCharacter[n].transform.DOMoveY(-9.67f, 0.0f);
                 animCharacter[n].transform.DOScaleX(1.32f * baseAnimScale[n].x, 0.0f);
                 animCharacter[n].transform.DOScaleY(1.32f * baseAnimScale[n].y, 0.0f);
             }
@@ -593,9 +593,10 @@ public class GameSceneView : MonoBehaviour
 
         for (int n = 0; n < 3; n++)
         {
-            // A slot is closed only when its name changed to empty; a slot whose name changed to
-            // another character is not faded here.
-            if (!currState.chName[n].Equals(prevState.chName[n]) && currState.chName[n].Length == 0)
+            // A slot is closed when its name changed to empty, or changed at all while it held an
+            // animated figure, which the new character does not reuse; an image slot whose name
+            // changed to another character is not faded here.
+            if (!currState.chName[n].Equals(prevState.chName[n]) && (currState.chName[n].Length == 0 || prevState.isAnim[n]))
             {
                 if (prevState.isAnim[n])
                 {
@@ -604,8 +605,9 @@ public class GameSceneView : MonoBehaviour
                     // The skeleton's alpha is tweened instead of a renderer, and the slot is
                     // cleared only on completion. The index is copied into idx so the lambda
                     // captures this slot's number, not the loop variable. This fade is not added
-                    // to tmax, so the next phase does not wait for it.
-                    DOTween.To(() => ss.skeleton.a, (x) => ss.skeleton.a = x, 0.0f, ANIM_TIME_CHARACTER_FADE_OUT).OnComplete(() => { Destroy(ss.gameObject); ss.gameObject.transform.parent = null; animCharacter[idx] = null; });
+                    // to tmax, so the next phase does not wait for it, and the slot is cleared only
+                    // if no new figure took it meanwhile.
+                    DOTween.To(() => ss.skeleton.a, (x) => ss.skeleton.a = x, 0.0f, ANIM_TIME_CHARACTER_FADE_OUT).OnComplete(() => { Destroy(ss.gameObject); ss.gameObject.transform.parent = null; if (animCharacter[idx] == ss) animCharacter[idx] = null; });
                 }
                 else
                 {

@@ -24,6 +24,10 @@ namespace Game.Tests
                 game.Do("tap", 0.1f);
                 Assert.Equal(narrative, play.textNarrative.text);
 
+                // An answer the server did not get is sent again by the next tap.
+                game.Offline(true);
+                game.Do("tap", 2);
+                game.Offline(false);
                 game.Do("tap", 4);
                 Assert.Equal(1, game.Requests("chapters/current/answer/1"));
                 game.Do("tap", 0.1f);
@@ -77,6 +81,11 @@ namespace Game.Tests
                 Assert.True(EndOfChapter.instance.gameObject.activeSelf);
                 Assert.False(EndOfChapter.instance.btnNextChapter.activeSelf);
 
+                // A vote the server did not get can be given again.
+                game.Offline(true);
+                game.Do("do EndOfChapter.BtnLikeClicked", 2);
+                game.Offline(false);
+                Assert.Equal("", EndOfChapter.instance.textThanks.text);
                 game.Do("do EndOfChapter.BtnLikeClicked", 2);
                 game.Do("do EndOfChapter.BtnDislikeClicked", 2);
                 Assert.Equal(1, game.Requests("POST chapters/1/vote/1"));
@@ -97,6 +106,8 @@ namespace Game.Tests
 
                 // Chapter 3 rains; left there, chapter 1 starts with no weather.
                 game.PlayToEndOfChapter();
+                // The icon the last vote moved to the centre is back in its place.
+                Assert.Equal(-200f, EndOfChapter.instance.likeResultYes.transform.localPosition.x);
                 game.Do("do EndOfChapter.BtnLikeClicked", 2);
                 game.Do("do EndOfChapter.BtnNextChapterClicked", 8);
                 for (int i = 0; i < 4 && !game.Shows("rain0: particles"); i++) game.Advance();

@@ -113,6 +113,12 @@ namespace Game.Tests
             compact.Invoke(play, new object[] { single });
             Assert.Equal("only", single.a1.text);
             Assert.Null(single.a2.text);
+
+            var last = new ChapterDataResponse.Texts { a10 = new ChapterDataResponse.TextItem { text = "z" } };
+            compact.Invoke(play, new object[] { last });
+            Assert.Equal("z", last.a1.text);
+            Assert.Null(last.a2.text);
+            Assert.Null(last.a10.text);
         }
 
         [Fact]
@@ -150,6 +156,26 @@ namespace Game.Tests
                 view.Anim_ApplyNewSceneView();
                 game.Run(3);
                 Assert.Equal(1f, zoom(), 3);
+
+                // A zoom kept on an animated figure while the others change frames it as ZoomIn
+                // does; a slot that goes to another animated figure keeps only the new one.
+                view.StartAdding();
+                view.AddCharacterAnimation("Lee", "lee");
+                view.SetZoomInCharacter("Lee");
+                view.Anim_ApplyNewSceneView();
+                game.Run(3);
+                view.StartAdding();
+                view.AddCharacterAnimation("Lee", "lee");
+                view.AddCharacterImage("B", face);
+                view.SetZoomInCharacter("Lee");
+                view.Anim_ApplyNewSceneView();
+                game.Run(3);
+                Assert.Equal(-9.67f, UnityEngine.Object.FindObjectOfType<Spine.Unity.SkeletonAnimation>().transform.position.y, 3);
+                view.StartAdding();
+                view.AddCharacterAnimation("Jang", "lee_jang_decoupage");
+                view.Anim_ApplyNewSceneView();
+                game.Run(3);
+                Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(Spine.Unity.SkeletonAnimation)));
             }
         }
 
