@@ -28,6 +28,7 @@ namespace Firebase.Analytics
     public static class FirebaseAnalytics
     {
         public const string EventEcommercePurchase = "ecommerce_purchase";
+        public const string EventViewItem = "view_item";
         public static void LogEvent(string name, params Parameter[] parameters)
         {
             EngineHost.Print("Firebase event: " + name + " {" + string.Join(", ", (parameters ?? new Parameter[0]).Select(p => p.name + "=" + p.value)) + "}");

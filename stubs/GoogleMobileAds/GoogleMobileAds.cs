@@ -1,6 +1,7 @@
 // Stand-in for the Google Mobile Ads plug-in (AdMob) and its mediation adapters: ads load and report
 // loaded on the next frame; a shown interstitial reports closed; a shown rewarded video reports its
-// reward, then closed; native ads report loaded. Each show and consent call is printed.
+// reward, then closed; native ads report loaded. Each show, with its request's extras, and each
+// consent call is printed.
 using System;
 using UnityEngine;
 
@@ -13,10 +14,12 @@ namespace GoogleMobileAds.Api
 
     public class AdRequest
     {
+        internal string extras = "";
         public class Builder
         {
-            public Builder AddExtra(string key, string value) { return this; }
-            public AdRequest Build() { return new AdRequest(); }
+            readonly AdRequest request = new AdRequest();
+            public Builder AddExtra(string key, string value) { request.extras += " " + key + "=" + value; return this; }
+            public AdRequest Build() { return request; }
         }
     }
 
@@ -29,10 +32,11 @@ namespace GoogleMobileAds.Api
     public abstract class FullScreenAd
     {
         protected string adUnitId;
+        string extras;
         bool loaded;
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<EventArgs> OnAdClosed;
-        protected void Load() { EngineHost.NextFrame(() => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }); }
+        protected void Load(AdRequest request) { extras = request.extras; EngineHost.NextFrame(() => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }); }
         public bool IsLoaded() { return loaded; }
         protected abstract string Kind { get; }
         protected virtual void Watched() { }
@@ -40,7 +44,7 @@ namespace GoogleMobileAds.Api
         {
             if (!loaded) return;
             loaded = false;
-            EngineHost.Print("Ad shown: " + Kind + " " + adUnitId);
+            EngineHost.Print("Ad shown: " + Kind + " " + adUnitId + extras);
             EngineHost.NextFrame(() => { Watched(); OnAdClosed?.Invoke(this, EventArgs.Empty); });
         }
     }
@@ -49,7 +53,7 @@ namespace GoogleMobileAds.Api
     {
         public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
         protected override string Kind { get { return "interstitial"; } }
-        public void LoadAd(AdRequest request) { Load(); }
+        public void LoadAd(AdRequest request) { Load(request); }
         public void Destroy() { }
     }
 
@@ -61,7 +65,7 @@ namespace GoogleMobileAds.Api
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<Reward> OnAdRewarded;
         protected override string Kind { get { return "rewarded video"; } }
-        public void LoadAd(AdRequest request, string adUnitId) { this.adUnitId = adUnitId; Load(); }
+        public void LoadAd(AdRequest request, string adUnitId) { this.adUnitId = adUnitId; Load(request); }
         protected override void Watched() { OnAdRewarded?.Invoke(this, new Reward()); }
     }
 
@@ -74,7 +78,7 @@ namespace GoogleMobileAds.Api
         {
             EngineHost.NextFrame(() =>
             {
-                EngineHost.Print("Ad shown: native " + adUnitId);
+                EngineHost.Print("Ad shown: native " + adUnitId + request.extras);
                 OnUnifiedNativeAdLoaded?.Invoke(this, new UnifiedNativeAdEventArgs { nativeAd = new UnifiedNativeAd { AdUnitId = adUnitId } });
             });
         }

@@ -124,8 +124,16 @@ namespace Game.Tests
                 game.Do("do TitleScreen.PlayNowClickEvent", 3);
                 game.StartChapter();
                 Assert.True(game.Printed("Ad shown: interstitial"));
-                Assert.True(game.Printed("Firebase event: "));
+                // The player consented: personalized ads are asked for.
+                Assert.True(game.Printed(" npa=0"));
+                Assert.False(game.Printed(" npa=1"));
+                Assert.True(game.Printed("Firebase event: view_item {ContentType="));
+                Assert.False(game.Printed("Firebase event: ecommerce_purchase"));
                 Assert.True(game.Printed("Facebook event: fb_mobile_content_view"));
+                ThirdParty.Mediation.MediationManager.SharedInstance.RequestInterstitialLoad();
+                game.Run(0.1f);
+                Assert.True(ThirdParty.Mediation.MediationManager.SharedInstance.ShowInterstitial());
+                Assert.False(ThirdParty.Mediation.MediationManager.SharedInstance.ShowInterstitial());
             }
         }
 

@@ -121,13 +121,18 @@ namespace ThirdParty.Mediation
 				adUnitId = "ca-app-pub-3940256099942544/1033173712";
 			}
 
-			// Every call makes a new InterstitialAd without destroying the old one; only the
-			// newest has its close handler attached.
+			// Every call makes a new InterstitialAd and destroys the old one; only the newest has
+			// its close handler attached.
+			if (interstitial != null)
+			{
+				interstitial.Destroy();
+			}
 			interstitial = new InterstitialAd(adUnitId);
 
-			// The "npa" extra is derived from euConsent: with consent true it sends "1".
+			// The "npa" (non-personalized ads) extra is derived from euConsent: with consent true
+			// it sends "0".
 			AdRequest request = new AdRequest.Builder()
-				 .AddExtra("npa", euConsent ? "1" : "0")
+				 .AddExtra("npa", euConsent ? "0" : "1")
 				 .Build();
 
 			interstitial.OnAdClosed += HandleOnInterstitialClosed;
@@ -145,7 +150,7 @@ namespace ThirdParty.Mediation
 			}
 
 			AdRequest request = new AdRequest.Builder()
-				.AddExtra("npa", euConsent ? "1" : "0")
+				.AddExtra("npa", euConsent ? "0" : "1")
 				.Build();
 
 			// Loading again straight after close keeps a video ready for the next Show call.
@@ -153,8 +158,7 @@ namespace ThirdParty.Mediation
 		}
 
 		/// <summary>
-		/// It returns false even after Show succeeds, so callers cannot tell a shown ad from a
-		/// missing one.
+		/// True when a loaded interstitial was shown, false when none was ready.
 		/// </summary>
 		public bool ShowInterstitial()
 		{
@@ -167,7 +171,7 @@ namespace ThirdParty.Mediation
 				return false;
 			}
 
-			return false;
+			return true;
 		}
 
 		public bool ShowRewardedVideo()
@@ -185,6 +189,11 @@ namespace ThirdParty.Mediation
 
 		void LoadNativeAdFAN(string placementID, GameObject fanGO)
         {
+			// The earlier native ad is released before the next one takes its place.
+			if (nativeAd != null)
+			{
+				nativeAd.Dispose();
+			}
 			nativeAd = new AudienceNetwork.NativeAd(placementID);
 
 			// The game object is registered before loading so the ad has a view to bind to.
@@ -214,7 +223,7 @@ namespace ThirdParty.Mediation
 			adLoader.OnAdFailedToLoad += HandleUnifiedNativeAdFailed;
 
 			var request = new AdRequest.Builder()
-				.AddExtra("npa", euConsent ? "1" : "0")
+				.AddExtra("npa", euConsent ? "0" : "1")
 				.Build();
 
 			// Send the request to load the ad.

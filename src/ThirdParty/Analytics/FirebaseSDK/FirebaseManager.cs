@@ -83,10 +83,10 @@ namespace ThirdParty.Analytics.FirebaseSDK
         {
             if (canUseFirebase)
             {
-                // Content views go out under the same ecommerce purchase event name as real
-                // purchases, with content parameters.
+                // Content views go out under the view item event, apart from purchases, with
+                // content parameters.
                 FirebaseAnalytics.LogEvent(
-                    FirebaseAnalytics.EventEcommercePurchase,
+                    FirebaseAnalytics.EventViewItem,
                     new Parameter[]
                     {
                         new Parameter("ContentType", content),
