@@ -25,9 +25,7 @@ namespace Game.Tests
                 Assert.Equal(narrative, play.textNarrative.text);
 
                 // An answer the server did not get is sent again by the next tap.
-                game.Offline(true);
-                game.Do("tap", 2);
-                game.Offline(false);
+                game.DoOffline("tap", 2);
                 game.Do("tap", 4);
                 Assert.Equal(1, game.Requests("chapters/current/answer/1"));
                 game.Do("tap", 0.1f);
@@ -82,9 +80,7 @@ namespace Game.Tests
                 Assert.False(EndOfChapter.instance.btnNextChapter.activeSelf);
 
                 // A vote the server did not get can be given again.
-                game.Offline(true);
-                game.Do("do EndOfChapter.BtnLikeClicked", 2);
-                game.Offline(false);
+                game.DoOffline("do EndOfChapter.BtnLikeClicked", 2);
                 Assert.Equal("", EndOfChapter.instance.textThanks.text);
                 game.Do("do EndOfChapter.BtnLikeClicked", 2);
                 game.Do("do EndOfChapter.BtnDislikeClicked", 2);

@@ -64,10 +64,12 @@ namespace Game.Tests
 
         public void Run(float seconds) { EngineHost.Run(seconds); }
 
-        /// <summary>Cuts the game off from the server (its address becomes a loopback port nobody listens on), or joins it again.</summary>
-        public void Offline(bool off)
+        /// <summary>Runs a command with the game cut off from the server (its address a loopback port nobody listens on), then joins it again.</summary>
+        public void DoOffline(string command, float seconds)
         {
-            Environment.SetEnvironmentVariable(Assets.Scripts.Api.RestApi.SERVER_URL_VARIABLE, off ? "http://127.0.0.1:" + FreePort() + "/" : Server.BaseUrl);
+            Environment.SetEnvironmentVariable(Assets.Scripts.Api.RestApi.SERVER_URL_VARIABLE, "http://127.0.0.1:" + FreePort() + "/");
+            Do(command, seconds);
+            Environment.SetEnvironmentVariable(Assets.Scripts.Api.RestApi.SERVER_URL_VARIABLE, Server.BaseUrl);
         }
 
         /// <summary>Runs a player command (do, set, key, tap) and lets the game answer.</summary>

@@ -165,9 +165,7 @@ namespace Game.Tests
                 // With the server out of reach the loading panel goes away again; a list that
                 // comes after the gallery was closed leaves no rows behind.
                 game.Do("do ChapterScreen.MenuButtonClickEvent");
-                game.Offline(true);
-                game.Do("do MenuScreen.MemoriesClickEvent", 2);
-                game.Offline(false);
+                game.DoOffline("do MenuScreen.MemoriesClickEvent", 2);
                 Assert.False(LoadingPanel.instance.gameObject.activeSelf);
                 game.Do("do PicturePageScreen.CloseClickEvent", 2);
                 game.Do("do ChapterScreen.MenuButtonClickEvent");

@@ -41,9 +41,7 @@ namespace Game.Tests
 
                 game.Do("set LoginScreen.inputPassword secret");
                 // With the server out of reach the loading overlay goes away again.
-                game.Offline(true);
-                game.Do("do LoginScreen.SignInWithWelsanoAccountClickEvent", 2);
-                game.Offline(false);
+                game.DoOffline("do LoginScreen.SignInWithWelsanoAccountClickEvent", 2);
                 Assert.False(LoadingPanel.instance.gameObject.activeSelf);
                 game.Do("do LoginScreen.SignInWithWelsanoAccountClickEvent", 3);
                 Assert.True(game.Active<ChapterScreen>());
