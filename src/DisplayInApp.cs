@@ -22,13 +22,13 @@ public class DisplayInApp : MonoBehaviour
     public void DisplayInAppData(BankResponse.Item item)
     {
         // An empty store price falls back to the server's item price below.
-        string m_localized_price = IAPManager.SharedInstance.GetProductLocalizedPriceString(item.id);
+        string localizedPrice = IAPManager.SharedInstance.GetProductLocalizedPriceString(item.id);
 
         this.item = item;
 
         txtName.text = item.title;
         txtAmount.text = string.Empty + item.reward;
-        txtPurchaseAmount.text = string.IsNullOrEmpty(m_localized_price) ? item.price.ToString() : m_localized_price;
+        txtPurchaseAmount.text = string.IsNullOrEmpty(localizedPrice) ? item.price.ToString() : localizedPrice;
         // Reactivate first, because a reused entry may have hidden the banner for an earlier item.
         txtBanner.transform.parent.gameObject.SetActive(true);
         if (item.bonus > 0)
@@ -63,14 +63,14 @@ public class DisplayInApp : MonoBehaviour
     /// <summary>
     /// Detach first so a later purchase started from another entry does not also trigger this one.
     /// </summary>
-    private void HandleOnIAPSuccess(string _productiID, string _purchaseTokenReceipt, string _transactionID)
+    private void HandleOnIAPSuccess(string _productID, string _purchaseTokenReceipt, string _transactionID)
     {
         IAPManager.SharedInstance.OnInAppPurchaseSuccessful -= HandleOnIAPSuccess;
         IAPManager.SharedInstance.OnInAppPurchaseFailed -= HandleOnIAPFailed;
 
         // Saved as pending before the server call so an interrupted confirmation can be retried
         // later.
-        InAppPurchaseScreen.instance.SavePending(_productiID, _purchaseTokenReceipt, _transactionID);
+        InAppPurchaseScreen.instance.SavePending(_productID, _purchaseTokenReceipt, _transactionID);
 
         RequestHelper requestAndroid = new RequestHelper
         {
@@ -79,7 +79,7 @@ public class DisplayInApp : MonoBehaviour
             Headers = GameManager.instance.getGameData().buildAuthDict(),
             Body = new InAppPurchaseResponse.InputParamsAndroid
             {
-                productId = _productiID,
+                productId = _productID,
                 purchaseToken = _purchaseTokenReceipt,
                 transactionId = _transactionID,
             }
@@ -104,7 +104,7 @@ public class DisplayInApp : MonoBehaviour
 
             // Only a response without errors clears the pending record; failures leave it for
             // retry.
-            InAppPurchaseScreen.instance.RemoveCompletedTransaction(_productiID, _purchaseTokenReceipt, _transactionID);
+            InAppPurchaseScreen.instance.RemoveCompletedTransaction(_productID, _purchaseTokenReceipt, _transactionID);
 
             // A duplicate confirmation still clears the pending record but grants no reward, popup
             // or analytics.
@@ -119,7 +119,7 @@ public class DisplayInApp : MonoBehaviour
                         InAppPurchaseScreen.instance.fireworks.SetActive(false);
                     }, true, true);
 
-                AnalyticsManager.SharedInstance.TrackIAPEvent(response.payload.purchase.price, response.payload.purchase.currency, _productiID);
+                AnalyticsManager.SharedInstance.TrackIAPEvent(response.payload.purchase.price, response.payload.purchase.currency, _productID);
 
             }
             return;

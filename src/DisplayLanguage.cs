@@ -12,7 +12,7 @@ public class DisplayLanguage : MonoBehaviour
         txtLangName.text = Utils.GetLanguageName(name);
         tgl.group = tglGroup;
         // Only the default language starts selected; the group keeps one toggle on.
-        if (name == LangaugeList.defaultLang)
+        if (name == LanguageList.defaultLang)
         {
             tgl.isOn = true;
         }

@@ -228,12 +228,12 @@ public class InAppPurchaseScreen : MonoBehaviour
         }
     }
 
-    private void HandleOnIAPSuccess(string _productiID, string _purchaseTokenReceipt, string _transactionID)
+    private void HandleOnIAPSuccess(string _productID, string _purchaseTokenReceipt, string _transactionID)
     {
         IAPManager.SharedInstance.OnInAppPurchaseSuccessful -= HandleOnIAPSuccess;
         IAPManager.SharedInstance.OnInAppPurchaseFailed -= HandleOnIAPFailed;
 
-        SavePending(_productiID, _purchaseTokenReceipt, _transactionID);
+        SavePending(_productID, _purchaseTokenReceipt, _transactionID);
 
         var request = new Proyecto26.RequestHelper
         {
@@ -245,9 +245,9 @@ public class InAppPurchaseScreen : MonoBehaviour
             Method = "POST",
             Headers = GameManager.instance.getGameData().buildAuthDict(),
             #if UNITY_ANDROID || UNITY_EDITOR
-            Body = new InAppPurchaseResponse.InputParamsAndroid() { productId = _productiID, purchaseToken = _purchaseTokenReceipt, transactionId = _transactionID }
+            Body = new InAppPurchaseResponse.InputParamsAndroid() { productId = _productID, purchaseToken = _purchaseTokenReceipt, transactionId = _transactionID }
             #elif UNITY_IOS
-            Body = new InAppPurchaseResponse.InputParamsIOS() { productId = _productiID, transactionReceipt = _purchaseTokenReceipt, transactionId = _transactionID }
+            Body = new InAppPurchaseResponse.InputParamsIOS() { productId = _productID, transactionReceipt = _purchaseTokenReceipt, transactionId = _transactionID }
             #endif
         };
 
@@ -264,7 +264,7 @@ public class InAppPurchaseScreen : MonoBehaviour
                 return;
             }
 
-            RemoveCompletedTransaction(_productiID, _purchaseTokenReceipt, _transactionID);
+            RemoveCompletedTransaction(_productID, _purchaseTokenReceipt, _transactionID);
             if (response.payload.duplicate == false)
             {
                 MenuScreen.instance.UpdatePlayerInfo(response.session.avatar.energy_daily, response.session.avatar.energy_premium);
@@ -283,7 +283,7 @@ public class InAppPurchaseScreen : MonoBehaviour
                 AnalyticsManager.SharedInstance.TrackIAPEvent(
                     response.payload.purchase.price,
                     response.payload.purchase.currency,
-                    _productiID);
+                    _productID);
             }
             return;
         })

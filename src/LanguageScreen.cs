@@ -41,11 +41,11 @@ public class LanguageScreen : MonoBehaviour
     {
         // Entries are appended on every load; ResetData must run between loads or the list shows
         // duplicates.
-        for (int i = 0; i < LangaugeList.langaugeList.items.Count; i++)
+        for (int i = 0; i < LanguageList.languageList.items.Count; i++)
         {
             GameObject spawnedObject = Spawner.Spawn("Lang1");
             DisplayLanguage ls = spawnedObject.GetComponent<DisplayLanguage>();
-            ls.DisplayLanguageData(LangaugeList.langaugeList.items[i], tglGroup);
+            ls.DisplayLanguageData(LanguageList.languageList.items[i], tglGroup);
             spawnedObject.transform.SetParent(langParent);
             spawnedObject.transform.localScale = new Vector2(1, 1);
             spawnedObject.transform.localPosition = Vector2.zero;

@@ -68,14 +68,14 @@ public class MyAccountScreen : MonoBehaviour
     {
         bg.sprite = AssetCache.instance.LoadSprite("game_ui_back");
         // The same sprite is loaded up to three times here; each call goes through AssetCache.
-        float logoWith = AssetCache.instance.LoadSprite("game_ui_logo").texture.width;
+        float logoWidth = AssetCache.instance.LoadSprite("game_ui_logo").texture.width;
         float logoHeight = AssetCache.instance.LoadSprite("game_ui_logo").texture.height;
 
         // Fractional width-to-height ratio, for example 512/256 = 2.
-        logoRatio.aspectRatio = logoWith / (float)logoHeight;
+        logoRatio.aspectRatio = logoWidth / logoHeight;
         imgLogo.sprite = AssetCache.instance.LoadSprite("game_ui_logo");
-        flag.sprite = Resources.Load<Sprite>("Flags/" + LangaugeList.defaultLang);
-        Language.text = Utils.GetLanguageName(LangaugeList.defaultLang);
+        flag.sprite = Resources.Load<Sprite>("Flags/" + LanguageList.defaultLang);
+        Language.text = Utils.GetLanguageName(LanguageList.defaultLang);
     }
 
     public void LoadUserName()
@@ -120,7 +120,7 @@ public class MyAccountScreen : MonoBehaviour
     {
         AudioManager.SharedInstance.PlayButtonClickedSound();
 
-        string langCode = LangaugeList.langaugeList.items[selected];
+        string langCode = LanguageList.languageList.items[selected];
         Utils.SetLocaleCode(langCode);
         // After the locale is stored, the game switches to scene 1 so the screens reload in the
         // new language.

@@ -16,7 +16,7 @@ public class PopupScreen : MonoBehaviour
     /// <summary>
     /// Target for the PopupCallback reflection call; it is set only by the MonoBehaviour overload.
     /// </summary>
-    MonoBehaviour scriptName;
+    MonoBehaviour callbackTarget;
 
     public Text txtTitle;
     public Text txtMessage;
@@ -51,12 +51,12 @@ public class PopupScreen : MonoBehaviour
         return gameObject.activeSelf;
     }
 
-    public void DisplayPopupClickEvent(string title, string msg, MonoBehaviour scriptName = null,
+    public void DisplayPopupClickEvent(string title, string msg, MonoBehaviour callbackTarget = null,
         bool isNoButtonHide = false, bool isYesButtonHide = true)
     {
         // Clears any callback from an earlier caller so that OK does not also fire it.
         this.optionEvent = null;
-        this.scriptName = scriptName;
+        this.callbackTarget = callbackTarget;
         txtTitle.text = title;
         txtMessage.text = msg;
 
@@ -91,7 +91,7 @@ public class PopupScreen : MonoBehaviour
     {
         this.optionEvent = optionEvent;
         // Clears the reflection target so that an earlier caller's PopupCallback is not called.
-        this.scriptName = null;
+        this.callbackTarget = null;
         txtTitle.text = title;
         txtMessage.text = msg;
 
@@ -123,11 +123,11 @@ public class PopupScreen : MonoBehaviour
     {
         AudioManager.SharedInstance.PlayButtonClickedSound();
 
-        if (scriptName != null)
+        if (callbackTarget != null)
         {
             // The 0.1 s delay runs the callback after the popup has closed, and Invoke needs the
             // target object to still exist.
-            scriptName.Invoke("PopupCallback", 0.1f);
+            callbackTarget.Invoke("PopupCallback", 0.1f);
         }
 
         // Hidden before the callback, so a callback that opens a new popup is not closed straight

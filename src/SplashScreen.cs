@@ -58,11 +58,11 @@ public class SplashScreen : MonoBehaviour
                           GameManager.instance.getGameData().SetBigConfig(response);
                           if (!string.IsNullOrEmpty(response.payload.game.updateRequired))
                           {
-                              bool _forceUpdate = false;
-                              bool.TryParse(response.payload.game.updateForce, out _forceUpdate);
+                              bool forceUpdate = false;
+                              bool.TryParse(response.payload.game.updateForce, out forceUpdate);
                               // Only the Later choice goes on loading. Choosing Update opens the
                               // store, and this screen goes no further.
-                              UpdatePopup.instance.DisplayUpdatePopup(_forceUpdate, delegate (int buttonID)
+                              UpdatePopup.instance.DisplayUpdatePopup(forceUpdate, delegate (int buttonID)
                               {
                                   if (buttonID == UpdatePopup.DIALOG_LATER)
                                       LoadGame(response);
@@ -92,8 +92,8 @@ public class SplashScreen : MonoBehaviour
                 { "chapter_ui_back", new Asset(){ srcUrl = response.payload.game.ui.images.chapter.bg }},
                 { "game_json_localize_" +Utils.GetLocaleCode(), new Asset(){ srcUrl = RestApi.getAPI_downloadLocalization(), isExpirable = true,forceLocalFileName= "game_json_localize_" + Utils.GetLocaleCode() } }
             };
-        LangaugeList.langaugeList = response.payload.game.ux.languages;
-        LangaugeList.defaultLang = response.payload.language;
+        LanguageList.languageList = response.payload.game.ux.languages;
+        LanguageList.defaultLang = response.payload.language;
         MenuScreen.instance.isMemoriesEnable = response.payload.game.ux.plugins.collect.enable;
         AssetCache.instance.EnqueueResAndWait(assets, () => OnImagesLoaded(), (name, index, allCnt) => OnProgress(name, index, allCnt));
     }
@@ -106,10 +106,10 @@ public class SplashScreen : MonoBehaviour
         ActionEvents.LoadGameData();
 
         LoadingPanel.instance.EnableDisableObject(false, false);
-        var elappsed = Time.fixedTime - startTick;
+        var elapsed = Time.fixedTime - startTick;
         // Keeps the splash up for at least two seconds. Finishing at 0.5 s waits a further 1.5 s.
-        if (elappsed < 2)
-            Invoke("GoToNextScreenEvent", 2 - elappsed);
+        if (elapsed < 2)
+            Invoke("GoToNextScreenEvent", 2 - elapsed);
         else
             GoToNextScreenEvent();
     }

@@ -49,7 +49,7 @@ public class TitleScreen : MonoBehaviour
 
         // The flag sprite is read from Resources/Flags under the default language code. If no such
         // sprite exists, the flag ends up with none.
-        langFlag.sprite = Resources.Load<Sprite>("Flags/" + LangaugeList.defaultLang);
+        langFlag.sprite = Resources.Load<Sprite>("Flags/" + LanguageList.defaultLang);
     }
 
     public void CustomInit()

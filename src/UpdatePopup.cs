@@ -57,9 +57,9 @@ public class UpdatePopup : MonoBehaviour
     public void OnUpdateClickEvent()
     {
         EnableDisableObject(false);
-        var custURL = Utils.GetStoreLink();
+        var storeUrl = Utils.GetStoreLink();
         // The callback runs after the store link has been opened.
-        Application.OpenURL(custURL);
+        Application.OpenURL(storeUrl);
         if (callback != null)
             callback(DIALOG_UPDATE);
     }

@@ -196,7 +196,7 @@ namespace InAppPurchaseResponse
     }
 
     /// <summary>
-    /// This is the Android request body. The Apple variant below sends transactionReceipt in place
+    /// This is the Android request body. The iOS variant below sends transactionReceipt in place
     /// of purchaseToken, and its other two fields match.
     /// </summary>
     [Serializable]
@@ -208,7 +208,7 @@ namespace InAppPurchaseResponse
     }
 
     [Serializable]
-    public class InputParamsApple
+    public class InputParamsIOS
     {
         public string productId;
         public string transactionReceipt;

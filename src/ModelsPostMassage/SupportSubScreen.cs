@@ -41,7 +41,7 @@ public class SupportSubScreen : MonoBehaviour
     public Image imgLogo;
     public AspectRatioFitter logoRatio;
 
-    public FAQSubSreen[] subScreens;
+    public FAQSubScreen[] subScreens;
     /// <summary>
     /// "ContactSend" selects the contact endpoint. Any other value, including the default empty
     /// string, sends a report.
@@ -347,7 +347,7 @@ public class SupportSubScreen : MonoBehaviour
 /// toggles.
 /// </summary>
 [System.Serializable]
-public class FAQSubSreen
+public class FAQSubScreen
 {
     public Text txtTitle;
     public Text txtDescription;

@@ -165,7 +165,7 @@ namespace Game.Tests
                 Assert.Equal(1, game.Requests("GET localization?lang=es"));
                 Assert.True(game.Active<ChapterScreen>());
                 Assert.Equal("Capítulo the-message", ChapterScreen.instance.txtChapterDesc1TopPanel.text);
-                Assert.Equal("es", LangaugeList.defaultLang);
+                Assert.Equal("es", LanguageList.defaultLang);
             }
         }
     }

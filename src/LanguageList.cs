@@ -1,8 +1,8 @@
 /// <summary>
 /// Static fields shared app-wide; defaultLang stays null until something assigns it.
 /// </summary>
-public static class LangaugeList
+public static class LanguageList
 {
     public static string defaultLang;
-    public static ConfigBig.Languages langaugeList;
+    public static ConfigBig.Languages languageList;
 }
