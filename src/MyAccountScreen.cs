@@ -122,9 +122,9 @@ public class MyAccountScreen : MonoBehaviour
 
         string langCode = LanguageList.languageList.items[selected];
         Utils.SetLocaleCode(langCode);
-        // After the locale is stored, the game switches to scene 1 so the screens reload in the
-        // new language.
-        GameManager.instance.SwitchTo(1);
+        // After the locale is stored, the game switches to the splash state so the screens reload
+        // in the new language.
+        GameManager.instance.SwitchTo(GameManager.GAMESTATE_SPLASH);
         EnableDisableObject(false);
     }
 
@@ -288,14 +288,14 @@ public class MyAccountScreen : MonoBehaviour
 
     /// <summary>
     /// Order matters here. Local persistent data is cleared and Facebook is logged out before the
-    /// logout event lets screens reset, then scene 1 is loaded.
+    /// logout event lets screens reset, then the splash state reloads the game.
     /// </summary>
     void OnUserDeleted()
     {
         GameManager.instance.getGameData().ResetPersistentUser(false);
         FBManager.SharedInstance.LogoutUser();
         ActionEvents.LogoutPlayer();
-        GameManager.instance.SwitchTo(1);
+        GameManager.instance.SwitchTo(GameManager.GAMESTATE_SPLASH);
     }
 
     public void CustomInit()

@@ -97,11 +97,11 @@ public class SettingsScreen : MonoBehaviour
     {
         AudioManager.SharedInstance.PlayButtonClickedSound();
         // Order: clear the stored user, sign out of Facebook, broadcast logout so subscribed
-        // screens hide, then switch to state 1.
+        // screens hide, then switch to the splash state.
         GameManager.instance.getGameData().ResetPersistentUser(true);
         ThirdParty.Facebook.FBManager.SharedInstance.LogoutUser();
         ActionEvents.LogoutPlayer();
-        GameManager.instance.SwitchTo(1);
+        GameManager.instance.SwitchTo(GameManager.GAMESTATE_SPLASH);
     }
 
     public void EnableMusicClickEvent()

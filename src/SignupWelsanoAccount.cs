@@ -234,10 +234,10 @@ public class SignupWelsanoAccount : MonoBehaviour
             if (GameManager.instance.getGameData().SetLoggedState(response))
             {
                 // Unlike e-mail sign-up, this passes the session's energy values and switches to
-                // state 3.
+                // the chapters state.
                 MenuScreen.instance.UpdatePlayerInfo(response.session.avatar.energy_daily, response.session.avatar.energy_premium);
 
-                GameManager.instance.SwitchTo(3);
+                GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
                 EnableDisableObject(false);
                 // The callback does nothing; the popup only needs dismissing.
                 PopupScreen.instance.DisplayPopupClickEvent(string.Empty, "Account registered successfully!!!", (buttonID) =>
