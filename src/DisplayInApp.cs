@@ -122,7 +122,6 @@ public class DisplayInApp : MonoBehaviour
                 AnalyticsManager.SharedInstance.TrackIAPEvent(response.payload.purchase.price, response.payload.purchase.currency, _productID);
 
             }
-            return;
         }).Catch(InfoPanel.instance.ShowExceptionMessage);
     }
 

@@ -50,14 +50,14 @@ public class DisplayOurGame : MonoBehaviour {
 		// left out.
 		if (AssetCache.instance.LoadSprite(resName) != null)
 		{
-			aspectRatio.aspectRatio = (float)AssetCache.instance.LoadSprite(resName).texture.width / (float)AssetCache.instance.LoadSprite(resName).texture.height;
+			aspectRatio.aspectRatio = (float)AssetCache.instance.LoadSprite(resName).texture.width / AssetCache.instance.LoadSprite(resName).texture.height;
 			imgGameBg.sprite = AssetCache.instance.LoadSprite(resName);
 		}
 	
 		string resNameLogo = "promote_ui_logo_" + Path.GetFileName(logoUrl);
 		if (AssetCache.instance.LoadSprite(resNameLogo) != null)
 		{
-			aspectRatioLogo.aspectRatio = (float)AssetCache.instance.LoadSprite(resNameLogo).texture.width / (float)AssetCache.instance.LoadSprite(resNameLogo).texture.height;
+			aspectRatioLogo.aspectRatio = (float)AssetCache.instance.LoadSprite(resNameLogo).texture.width / AssetCache.instance.LoadSprite(resNameLogo).texture.height;
 			imgGameLogo.sprite = AssetCache.instance.LoadSprite(resNameLogo);
 		}
     }

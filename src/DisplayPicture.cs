@@ -45,7 +45,7 @@ public class DisplayPicture : MonoBehaviour
     {
         string resName = "picture_ui_back_" + Path.GetFileName(imageUrl);
         aspectRatio.aspectRatio = (float)AssetCache.instance.LoadSprite(resName).texture.width /
-                                  (float)AssetCache.instance.LoadSprite(resName).texture.height;
+                                  AssetCache.instance.LoadSprite(resName).texture.height;
         imgGameBg.sprite = AssetCache.instance.LoadSprite(resName);
     }
 
@@ -56,7 +56,7 @@ public class DisplayPicture : MonoBehaviour
     {
         string resName = "picture_ui_back_" + Path.GetFileName(imageUrl);
         aspectRatio.aspectRatio = (float)AssetCache.instance.LoadSprite(resName).texture.width /
-                                  (float)AssetCache.instance.LoadSprite(resName).texture.height;
+                                  AssetCache.instance.LoadSprite(resName).texture.height;
         PicturePageScreen.instance.imageView.sprite = AssetCache.instance.LoadSprite(resName);
         PicturePageScreen.instance.imageView.transform.parent.gameObject.SetActive(true);
     }

@@ -175,7 +175,7 @@ public class FreeApScreen : MonoBehaviour
         bg.sprite = AssetCache.instance.LoadSprite("game_ui_back");
 
         // Matches the background fitter to the sprite's texture, e.g. 1080x1920 gives 0.5625.
-        bgRatio.aspectRatio = (float)bg.sprite.texture.width / (float)bg.sprite.texture.height;
+        bgRatio.aspectRatio = (float)bg.sprite.texture.width / bg.sprite.texture.height;
 
         imgCharcter.sprite = AssetCache.instance.LoadSprite("game_ui_avatar");
 
@@ -311,7 +311,7 @@ public class FreeApScreen : MonoBehaviour
 
         // With no video available the random chest stays closed; only the popup is shown and ad
         // clicks are re-enabled when it is dismissed.
-        if (!(MediationManager.SharedInstance.ShowRewardedVideo()))
+        if (!MediationManager.SharedInstance.ShowRewardedVideo())
         {
             MediationManager.SharedInstance.OnRewardedVideoWatchedCompletely -= OnRewardedVideoForRandomChestCompleted;
             PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey("NO_VIDEO_ADS_TITLE", false), LocalizationManager.SharedInstance.GetValueForKey("NO_VIDEO_ADS_BODY", false),
@@ -332,7 +332,7 @@ public class FreeApScreen : MonoBehaviour
 
         // Unlike the random chest, the daily chest still opens when no video can be shown, by
         // calling the completion handler directly.
-        if (!(MediationManager.SharedInstance.ShowRewardedVideo()))
+        if (!MediationManager.SharedInstance.ShowRewardedVideo())
         {
             OnRewardedVideoForDailyRewardCompleted();
         }
@@ -591,10 +591,10 @@ public class FreeApScreen : MonoBehaviour
         iTween.ScaleTo(chestClosed.gameObject, iTween.Hash("scale", Vector3.one, "time", 0.75f, "islocal", true));
 
         yield return new WaitForSeconds(1f);
-        chestClosed.GetComponent<Image>().CrossFadeAlpha(0, 0.75f, false);
+        chestClosed.CrossFadeAlpha(0, 0.75f, false);
 
         yield return new WaitForSeconds(0.35f);
-        chestOpened.GetComponent<Image>().CrossFadeAlpha(1, 0.85f, false);
+        chestOpened.CrossFadeAlpha(1, 0.85f, false);
 
         yield return new WaitForSeconds(1.5f);
         // The opened chest is lowered 35 units here and raised 35 units in

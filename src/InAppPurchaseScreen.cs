@@ -63,7 +63,7 @@ public class InAppPurchaseScreen : MonoBehaviour
     void OnLoadGameData()
     {
         EnableDisableObject(true);
-        bgRatio.aspectRatio = (float)AssetCache.instance.LoadSprite("game_ui_logo").texture.width / (float)AssetCache.instance.LoadSprite("game_ui_logo").texture.height;
+        bgRatio.aspectRatio = (float)AssetCache.instance.LoadSprite("game_ui_logo").texture.width / AssetCache.instance.LoadSprite("game_ui_logo").texture.height;
         this.bg.sprite = AssetCache.instance.LoadSprite("game_ui_back");
         this.imgCharcterTopPanel.sprite = AssetCache.instance.LoadSprite("game_ui_avatar");
 
@@ -92,12 +92,10 @@ public class InAppPurchaseScreen : MonoBehaviour
             this.bestProductIndex = response.payload.bestProductIndex;
 
             SpawnBankData();
-            return;
         })
         .Catch((err) =>
         {
             InfoPanel.instance.ShowExceptionMessage(err);
-            return;
         });
     }
 
@@ -285,7 +283,6 @@ public class InAppPurchaseScreen : MonoBehaviour
                     response.payload.purchase.currency,
                     _productID);
             }
-            return;
         })
         .Catch(InfoPanel.instance.ShowExceptionMessage);
     }

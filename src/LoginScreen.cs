@@ -29,7 +29,7 @@ public class LoginScreen : MonoBehaviour
         bg.sprite = AssetCache.instance.LoadSprite("game_ui_back");
         txtFacebook.text = "Login with Facebook";
         imgLogo.sprite = AssetCache.instance.LoadSprite("game_ui_logo");
-        logoRatio.aspectRatio = (float)imgLogo.sprite.texture.width / (float)imgLogo.sprite.texture.height;
+        logoRatio.aspectRatio = (float)imgLogo.sprite.texture.width / imgLogo.sprite.texture.height;
     }
 
     // Start.
@@ -114,8 +114,6 @@ public class LoginScreen : MonoBehaviour
                     LocalizationManager.SharedInstance.GetValueForKey("ERROR"),
                     response.errors[0], this);
             }
-
-            return;
         })
         .Catch(err =>
         {
@@ -191,8 +189,6 @@ public class LoginScreen : MonoBehaviour
                 GameManager.instance.Response_ShowErrors("getAPI_FbLoginUser", response, true);
                 return;
             }
-
-            return;
         })
         .Catch(InfoPanel.instance.ShowExceptionMessage);
     }

@@ -73,8 +73,8 @@ public class MenuScreen : MonoBehaviour
 
     public void UpdatePlayerInfo(int energyDaily, int energyPremium)
     {
-        txtEnergy.text = $"{string.Empty}{energyDaily}/{maxDaily}";
-        txtEnergyPremium.text = $"{string.Empty}{energyPremium}";
+        txtEnergy.text = $"{energyDaily}/{maxDaily}";
+        txtEnergyPremium.text = $"{energyPremium}";
         // Division by maxDaily gives the fill fraction; with 25 of 50 energy the bar is half full.
         // A maxDaily of 0 makes the float result Infinity or NaN rather than throwing.
         imgEnergyFillBar.fillAmount = (float)energyDaily / maxDaily;

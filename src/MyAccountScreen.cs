@@ -106,7 +106,7 @@ public class MyAccountScreen : MonoBehaviour
             GameManager.instance.getGameData().UserName = response.payload.username;
             GameManager.instance.getGameData().ChangePAPrice = response.payload.price;
 
-            inputFieldUserName.text = $"{string.Empty}{response.payload.username}";
+            inputFieldUserName.text = $"{response.payload.username}";
 
             // Fills the "{{ price }}" placeholder in the localized text with the server's price
             // string.
@@ -341,7 +341,7 @@ public class MyAccountScreen : MonoBehaviour
                 MenuScreen.instance.UpdatePlayerInfo(response.session.avatar.energy_daily, response.session.avatar.energy_premium);
                 GameManager.instance.getGameData().UserName = response.payload.username;
 
-                inputField.text = $"{string.Empty}{GameManager.instance.getGameData().UserName}";
+                inputField.text = $"{GameManager.instance.getGameData().UserName}";
 
                 // Passing this makes the popup call PopupCallback by name on OK, so that method
                 // must exist.

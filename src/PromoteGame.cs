@@ -113,7 +113,7 @@ public class PromoteGame : MonoBehaviour
         // gives 0.5625. A background that is not cached keeps the earlier one.
         if (imgBgSprite != null)
         {
-            aspectRatio.aspectRatio = ((float)imgBgSprite.texture.width / (float)imgBgSprite.texture.height);
+            aspectRatio.aspectRatio = (float)imgBgSprite.texture.width / imgBgSprite.texture.height;
             imgBg.sprite = imgBgSprite;
         }
 
@@ -124,7 +124,7 @@ public class PromoteGame : MonoBehaviour
         // earlier values.
         if (imgSprite != null)
         {
-            aspectRatioLogo.aspectRatio = ((float)imgSprite.texture.width / (float)imgSprite.texture.height);
+            aspectRatioLogo.aspectRatio = (float)imgSprite.texture.width / imgSprite.texture.height;
             imgGameLogo.sprite = imgSprite;
         }
     }

@@ -18,7 +18,7 @@ public class RecoverPasswordScreen : MonoBehaviour
     private void Awake()
     {
         instance = this;
-        ActionEvents.OnLoadGameData += new System.Action(OnLoadGameData);
+        ActionEvents.OnLoadGameData += OnLoadGameData;
         EnableDisableObject(false);
     }
 
@@ -32,7 +32,7 @@ public class RecoverPasswordScreen : MonoBehaviour
         bg.sprite = AssetCache.instance.LoadSprite("game_ui_back");
         imgLogo.sprite = AssetCache.instance.LoadSprite("game_ui_logo");
         // The logo ratio is width over height, e.g. a 512x256 logo gives 2.
-        logoRatio.aspectRatio = ((float)imgLogo.sprite.texture.width / (float)imgLogo.sprite.texture.height);
+        logoRatio.aspectRatio = (float)imgLogo.sprite.texture.width / imgLogo.sprite.texture.height;
     }
 
     public void RecoverPasswordClickEvent()

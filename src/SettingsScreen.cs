@@ -26,8 +26,8 @@ public class SettingsScreen : MonoBehaviour
     private void Awake()
     {
         instance = this;
-        ActionEvents.OnLogoutPlayer += new System.Action(OnLogoutPlayer);
-        ActionEvents.OnLoadGameData += new System.Action(OnLoadGameData);
+        ActionEvents.OnLogoutPlayer += OnLogoutPlayer;
+        ActionEvents.OnLoadGameData += OnLoadGameData;
         EnableDisableObject(false);
     }
 

@@ -26,8 +26,8 @@ public class SignupWelsanoAccount : MonoBehaviour
         instance = this;
         // Subscribed in Awake because the object is disabled right after and Awake does not run
         // again.
-        ActionEvents.OnLoadGameData += new System.Action(OnLoadGameData);
-        ActionEvents.OnLogoutPlayer += new System.Action(OnLogoutPlayer);
+        ActionEvents.OnLoadGameData += OnLoadGameData;
+        ActionEvents.OnLogoutPlayer += OnLogoutPlayer;
         EnableDisableObject(false);
     }
 
@@ -46,7 +46,7 @@ public class SignupWelsanoAccount : MonoBehaviour
     private void OnLoadGameData()
     {
         bg.sprite = AssetCache.instance.LoadSprite("game_ui_back");
-        imgLogo.GetComponent<AspectRatioFitter>().aspectRatio = (float)AssetCache.instance.LoadSprite("game_ui_logo").texture.width / (float)AssetCache.instance.LoadSprite("game_ui_logo").texture.height;
+        imgLogo.GetComponent<AspectRatioFitter>().aspectRatio = (float)AssetCache.instance.LoadSprite("game_ui_logo").texture.width / AssetCache.instance.LoadSprite("game_ui_logo").texture.height;
         imgLogo.sprite = AssetCache.instance.LoadSprite("game_ui_logo");
         // One canvas height below, e.g. a 1920-unit canvas gives -1920; ChapterScreen.canvas must
         // exist by the time game data loads.

@@ -94,8 +94,7 @@ public class SupportScreen : MonoBehaviour
     {
         for (int i = 0; i < faqList.Count; i++)
         {
-            GameObject spawnedObject;
-            spawnedObject = Spawner.Spawn("FAQ");
+            GameObject spawnedObject = Spawner.Spawn("FAQ");
             var support = spawnedObject.GetComponent<DisplayFAQQuestion>();
             support.DisplayFAQData(faqList[i]);
             spawnedObject.transform.SetParent(faqParent);

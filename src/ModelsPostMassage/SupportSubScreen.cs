@@ -106,7 +106,7 @@ public class SupportSubScreen : MonoBehaviour
         inputFieldMessage.text = string.Empty;
         errorMessage.text = string.Empty;
         UpdateCharacterData(inputFieldMessage);
-        EnableDisableObject(this);
+        EnableDisableObject(true);
         this.method = method;
         // Only one sub-panel stays visible, so the previous one is hidden before the new one is
         // filled. index must be within subScreens.
