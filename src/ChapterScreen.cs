@@ -185,13 +185,13 @@ public class ChapterScreen : MonoBehaviour
         // ClearCurrentData can release it.
         for (int i = 0; i < itemsData.Count; i++)
         {
-            GameObject _obj = Spawner.Spawn("SeasonData");
-            DisplaySeason _data = _obj.GetComponent<DisplaySeason>();
-            _data.DisplaySeasonData(itemsData[i].groupName, itemsData[i].items);
-            _obj.transform.SetParent(chapterObjectParent);
-            _obj.transform.localScale = new Vector2(1f, 1f);
-            _obj.transform.localPosition = Vector3.zero;
-            seasonsList.Add(_obj);
+            GameObject seasonObject = Spawner.Spawn("SeasonData");
+            DisplaySeason displaySeason = seasonObject.GetComponent<DisplaySeason>();
+            displaySeason.DisplaySeasonData(itemsData[i].groupName, itemsData[i].items);
+            seasonObject.transform.SetParent(chapterObjectParent);
+            seasonObject.transform.localScale = new Vector2(1f, 1f);
+            seasonObject.transform.localPosition = Vector3.zero;
+            seasonsList.Add(seasonObject);
         }
         // Keeps the promote block second among its siblings, after the rows were just added as
         // children.
@@ -214,10 +214,10 @@ public class ChapterScreen : MonoBehaviour
     {
         // The localized text must contain the exact token "{{ slug }}"; without it the text is
         // shown unchanged.
-        string _slug = LocalizationManager.SharedInstance.GetValueForKey("CHAPTER_SLUG");
-        _slug = _slug.Replace("{{ slug }}", currentChapterData.slug);
+        string slug = LocalizationManager.SharedInstance.GetValueForKey("CHAPTER_SLUG");
+        slug = slug.Replace("{{ slug }}", currentChapterData.slug);
 
-        txtChapterDesc1TopPanel.text = _slug;
+        txtChapterDesc1TopPanel.text = slug;
         txtChapterDesc2TopPanel.text = string.Empty + currentChapterData.title;
         // Exactly one of the play and completed buttons is visible.
         if (currentChapterData.completed)
@@ -252,8 +252,8 @@ public class ChapterScreen : MonoBehaviour
         txtChapterDesc2TopPanel.text = string.Empty;
         for (int i = 0; i < seasonsList.Count; i++)
         {
-            DisplaySeason _data = seasonsList[i].GetComponent<DisplaySeason>();
-            _data.ClearCurrentData();
+            DisplaySeason displaySeason = seasonsList[i].GetComponent<DisplaySeason>();
+            displaySeason.ClearCurrentData();
         }
         for (int i = 0; i < seasonsList.Count; i++)
         {

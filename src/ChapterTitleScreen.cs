@@ -129,15 +129,13 @@ public class ChapterTitleScreen : MonoBehaviour {
     {
         LoadingPanel.instance.EnableDisableObject (true); //stop it ONLY if error
 
-        var udata = GameManager.instance.getGameData ();
-
-        var fr = new Proyecto26.RequestHelper() {
+        var request = new Proyecto26.RequestHelper() {
             Uri = Assets.Scripts.Api.RestApi.getAPI_ChapterStart(currentChapterId),
             Method = "PUT",
-            Headers = udata.buildAuthDict(),
+            Headers = GameManager.instance.getGameData().buildAuthDict(),
             Body = new ChapterDataResponse.InputParamsAnswer{ api = "unity" }
         };
-        Proyecto26.RestClient.Put<ChapterDataResponse.RootObject>(fr)
+        Proyecto26.RestClient.Put<ChapterDataResponse.RootObject>(request)
             .Then(response =>
             {
                 if (ParseResponse(response))
@@ -227,14 +225,13 @@ public class ChapterTitleScreen : MonoBehaviour {
 	{
 		LoadingPanel.instance.EnableDisableObject (true); //stop it ONLY if error
 		
-		var udata = GameManager.instance.getGameData ();
-		var fr = new Proyecto26.RequestHelper() {
+		var request = new Proyecto26.RequestHelper() {
 			Uri = Assets.Scripts.Api.RestApi.getAPI_GetChapterAssets(),
 			Method = "GET",
-			Headers = udata.buildAuthDict()
+			Headers = GameManager.instance.getGameData().buildAuthDict()
 		};
 		
-		Proyecto26.RestClient.Get<GetChapterAssetsResponse.RootObject>(fr)
+		Proyecto26.RestClient.Get<GetChapterAssetsResponse.RootObject>(request)
 			.Then(response =>
 			{
 				if (GameManager.instance.Response_IsLoggedOut(response))
@@ -253,15 +250,15 @@ public class ChapterTitleScreen : MonoBehaviour {
 				
 				// Keyed by token: the first URL seen for a token wins, so NPC images take
 				// precedence over place images with the same token.
-				var d = new System.Collections.Generic.Dictionary<string, Asset>();
+				var assets = new System.Collections.Generic.Dictionary<string, Asset>();
 
 				//NPC
 				foreach (var npc in response.payload.npcs)
 				{
 					foreach(var item in npc.items)
 					{
-						if (!d.ContainsKey(item.token))
-							d.Add (item.token, new Asset { srcUrl = item.url, isExpirable = false });
+						if (!assets.ContainsKey(item.token))
+							assets.Add (item.token, new Asset { srcUrl = item.url, isExpirable = false });
 					}
 				}
 				//setting
@@ -269,15 +266,15 @@ public class ChapterTitleScreen : MonoBehaviour {
 				{
 					foreach(var item in place.items)
 					{
-						if (!d.ContainsKey(item.token))
-							d.Add (item.token, new Asset { srcUrl = item.url, isExpirable = false });
+						if (!assets.ContainsKey(item.token))
+							assets.Add (item.token, new Asset { srcUrl = item.url, isExpirable = false });
 					}
 				}
 
 
 
 
-				AssetCache.instance.EnqueueResAndWait (d, OnImagesLoaded, OnProgress);
+				AssetCache.instance.EnqueueResAndWait (assets, OnImagesLoaded, OnProgress);
 
 			})
 			.Catch(err =>
@@ -308,16 +305,16 @@ public class ChapterTitleScreen : MonoBehaviour {
 
 		LoadingPanel.instance.EnableDisableObject (false);
 
-        // The title is shown for at least 3 seconds: with d = 1.2, closing starts in 1.8 s and the
-        // switch comes in 2.3 s; past 3 s, closing starts at once and the switch follows 0.5 s
-        // later.
-        float d = Time.fixedTime - startTick;
+        // The title is shown for at least 3 seconds: with 1.2 s elapsed, closing starts in 1.8 s
+        // and the switch comes in 2.3 s; past 3 s, closing starts at once and the switch follows
+        // 0.5 s later.
+        float elapsed = Time.fixedTime - startTick;
 
-        if (d < 3f)
+        if (elapsed < 3f)
         {
             // The 0.5 s gap between the two calls matches the length of the closing tween.
-            Invoke("GoToNextScreen", 3.5f - d);
-            Invoke("StartClosingAnim", 3.0f - d);
+            Invoke("GoToNextScreen", 3.5f - elapsed);
+            Invoke("StartClosingAnim", 3.0f - elapsed);
         }
         else
         {

@@ -140,20 +140,20 @@ public class CustomizeUI : MonoBehaviour
     /// </summary>
     private void UpdateComponentColor(string colorStr)
     {
-        Color _col = Utils.Color(colorStr);
+        Color color = Utils.Color(colorStr);
         switch (componentType)
         {
             case ComponentType.Image:
-                GetComponent<Image>().color = _col;
+                GetComponent<Image>().color = color;
                 break;
             case ComponentType.Text:
-                GetComponent<Text>().color = _col;
+                GetComponent<Text>().color = color;
                 break;
             case ComponentType.RawImage:
-                GetComponent<RawImage>().color = _col;
+                GetComponent<RawImage>().color = color;
                 break;
             case ComponentType.SpriteRenderer:
-                GetComponent<SpriteRenderer>().color = _col;
+                GetComponent<SpriteRenderer>().color = color;
                 break;
         }
     }

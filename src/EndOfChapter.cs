@@ -147,15 +147,14 @@ public class EndOfChapter : MonoBehaviour
     {
         LoadingPanel.instance.EnableDisableObject(true);
 
-        var gm = GameManager.instance;
-	    var fr = new Proyecto26.RequestHelper()
+	    var request = new Proyecto26.RequestHelper()
 	    {
 		    Uri = Assets.Scripts.Api.RestApi.getAPI_likeOrDislikeChapterEnd(v),
             Method = "POST",
-            Headers = gm.getGameData().buildAuthDict()
+            Headers = GameManager.instance.getGameData().buildAuthDict()
         };
 
-        Proyecto26.RestClient.Post<ChapterLikeResponse.RootObject>(fr)
+        Proyecto26.RestClient.Post<ChapterLikeResponse.RootObject>(request)
             .Then(response =>
             {
                 LoadingPanel.instance.EnableDisableObject(false);

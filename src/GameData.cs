@@ -57,9 +57,9 @@ public class GameData
         set { changePAPrice = value; }
     }
 
-    public void SetBigConfig(ConfigBig.RootObject a)
+    public void SetBigConfig(ConfigBig.RootObject config)
     {
-        bigConfig = a;
+        bigConfig = config;
     }
 
     public ConfigBig.RootObject GetBigConfig()

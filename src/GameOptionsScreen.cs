@@ -77,7 +77,7 @@ public class GameOptionsScreen : MonoBehaviour
 
     public void ExitTheGameClickEvent()
     {
-        GameManager.instance.SwitchTo((int)MiniGmameSceneState.GAME_MENU_SCREEN_STATE, 0, string.Empty, string.Empty);
+        GameManager.instance.SwitchTo((int)MiniGameSceneState.GAME_MENU_SCREEN_STATE, 0, string.Empty, string.Empty);
 
         PromoteGame.instance.DisplayPromoteData();
 

@@ -26,7 +26,7 @@ class GamePlayPhoneSMS : MonoBehaviour
     public Transform container;
     public GameObject incomingSMSView;
     public GameObject outcomingSMSView;
-    private string tmp_el_name_alias;
+    private string answerNameAlias;
 
     void Awake()
     {
@@ -90,22 +90,22 @@ class GamePlayPhoneSMS : MonoBehaviour
             // Items whose type is neither "me" nor "npc" add no bubble.
             if (item.type.Equals("me"))
             {
-                GameObject tmp3 = (GameObject)Instantiate(outcomingSMSView);
-                SMSView smsView = tmp3.GetComponent<SMSView>();
+                GameObject bubble = (GameObject)Instantiate(outcomingSMSView);
+                SMSView smsView = bubble.GetComponent<SMSView>();
                 // Only the first text of each item is shown, and this line throws if texts is
                 // empty.
                 smsView.SetText(item.texts[0].text);
                 smsView.SetHeaderText(item.name);
                 smsView.SetHeaderTextColor(Assets.Scripts.Api.Config.GAMEPLAY_BUBBLE_LABEL_ME_BKCOLOR);
-                tmp3.transform.SetParent(container);
-                tmp3.transform.localScale = new Vector2(1f, 1f);
-                tmp3.transform.localPosition = new Vector3(1f, 1f, 0);
+                bubble.transform.SetParent(container);
+                bubble.transform.localScale = new Vector2(1f, 1f);
+                bubble.transform.localPosition = new Vector3(1f, 1f, 0);
             }
 
             if (item.type.Equals("npc"))
             {
-                var tmp3 = (GameObject)Instantiate(incomingSMSView);
-                SMSView smsView = tmp3.GetComponent<SMSView>();
+                var bubble = (GameObject)Instantiate(incomingSMSView);
+                SMSView smsView = bubble.GetComponent<SMSView>();
                 smsView.SetText(item.texts[0].text);
                 smsView.SetHeaderText(item.name);
                 // Any gender other than "male" gets the female colour, and a null gender throws.
@@ -117,9 +117,9 @@ class GamePlayPhoneSMS : MonoBehaviour
                 {
                     smsView.SetHeaderTextColor(Assets.Scripts.Api.Config.GAMEPLAY_BUBBLE_LABEL_FEMALE_BKCOLOR);
                 }
-                tmp3.transform.SetParent(container);
-                tmp3.transform.localScale = new Vector2(1f, 1f);
-                tmp3.transform.localPosition = new Vector3(1f, 1f, 0);
+                bubble.transform.SetParent(container);
+                bubble.transform.localScale = new Vector2(1f, 1f);
+                bubble.transform.localPosition = new Vector3(1f, 1f, 0);
             }
         }
 
@@ -140,14 +140,14 @@ class GamePlayPhoneSMS : MonoBehaviour
         // An id of 0 loads no history and shows whatever bubbles the container already holds.
         if (npc_id != 0)
         {
-            RequestHelper r = new RequestHelper
+            RequestHelper request = new RequestHelper
             {
                 Uri = Assets.Scripts.Api.RestApi.getAPI_chapterSMSList(npc_id),
                 Method = "GET",
                 Headers = GameManager.instance.getGameData().buildAuthDict()
             };
 
-            RestClient.Get<ChapterSMSResponse.RootObject>(r).Then(response =>
+            RestClient.Get<ChapterSMSResponse.RootObject>(request).Then(response =>
             {
                 if (GameManager.instance.Response_IsLoggedOut(response))
                     return;
@@ -197,8 +197,8 @@ class GamePlayPhoneSMS : MonoBehaviour
 
     public void SetupNPC(string headerText, string text, string gender)
     {
-        var tmp3 = (GameObject)Instantiate(incomingSMSView);
-        SMSView smsView = tmp3.GetComponent<SMSView>();
+        var bubble = (GameObject)Instantiate(incomingSMSView);
+        SMSView smsView = bubble.GetComponent<SMSView>();
         smsView.SetText(text);
         smsView.SetHeaderText(headerText);
         if (gender.Equals("male"))
@@ -209,9 +209,9 @@ class GamePlayPhoneSMS : MonoBehaviour
         {
             smsView.SetHeaderTextColor(Assets.Scripts.Api.Config.GAMEPLAY_BUBBLE_LABEL_FEMALE_BKCOLOR);
         }
-        tmp3.transform.SetParent(container);
-        tmp3.transform.localScale = new Vector2(1f, 1f);
-        tmp3.transform.localPosition = new Vector3(1f, 1f, 0);
+        bubble.transform.SetParent(container);
+        bubble.transform.localScale = new Vector2(1f, 1f);
+        bubble.transform.localPosition = new Vector3(1f, 1f, 0);
 
         Invoke("RecalcScrollbar", 0.1f);
         Invoke("ForceScrollBarToRecalc", 0.2f);
@@ -219,24 +219,24 @@ class GamePlayPhoneSMS : MonoBehaviour
 
     void ForceScrollBarToRecalc()
     {
-        VerticalLayoutGroup rect = container.GetComponent<VerticalLayoutGroup>();
+        VerticalLayoutGroup layout = container.GetComponent<VerticalLayoutGroup>();
         Canvas.ForceUpdateCanvases();
-        rect.CalculateLayoutInputHorizontal();
-        rect.CalculateLayoutInputVertical();
-        rect.SetLayoutHorizontal();
-        rect.SetLayoutVertical();
+        layout.CalculateLayoutInputHorizontal();
+        layout.CalculateLayoutInputVertical();
+        layout.SetLayoutHorizontal();
+        layout.SetLayoutVertical();
     }
 
     public void SetupMe(string headerText, string text)
     {
-        GameObject tmp3 = (GameObject)Instantiate(outcomingSMSView);
-        SMSView smsView = tmp3.GetComponent<SMSView>();
+        GameObject bubble = (GameObject)Instantiate(outcomingSMSView);
+        SMSView smsView = bubble.GetComponent<SMSView>();
         smsView.SetText(text);
         smsView.SetHeaderText(headerText);
         smsView.SetHeaderTextColor(Assets.Scripts.Api.Config.GAMEPLAY_BUBBLE_LABEL_ME_BKCOLOR);
-        tmp3.transform.SetParent(container);
-        tmp3.transform.localScale = new Vector2(1f, 1f);
-        tmp3.transform.localPosition = new Vector3(1f, 1f, 0);
+        bubble.transform.SetParent(container);
+        bubble.transform.localScale = new Vector2(1f, 1f);
+        bubble.transform.localPosition = new Vector3(1f, 1f, 0);
 
         Invoke("RecalcScrollbar", 0.1f);
         Invoke("ForceScrollBarToRecalc", 0.2f);
@@ -255,16 +255,16 @@ class GamePlayPhoneSMS : MonoBehaviour
 
         ClearAnswers();
 
-        GameObject tmp3 = (GameObject)Instantiate(outcomingSMSView);
-        SMSView smsView = tmp3.GetComponent<SMSView>();
+        GameObject bubble = (GameObject)Instantiate(outcomingSMSView);
+        SMSView smsView = bubble.GetComponent<SMSView>();
         // n indexes the answers built by the last SetupAnswers call, in a1 to a5 order without
         // gaps.
         smsView.SetText(answerTexts[n]);
-        smsView.SetHeaderText(tmp_el_name_alias);
+        smsView.SetHeaderText(answerNameAlias);
         smsView.SetHeaderTextColor(Assets.Scripts.Api.Config.GAMEPLAY_BUBBLE_LABEL_ME_BKCOLOR);
-        tmp3.transform.SetParent(container);
-        tmp3.transform.localPosition = new Vector2(1f, 1f);
-        tmp3.transform.localScale = new Vector2(1f, 1f);
+        bubble.transform.SetParent(container);
+        bubble.transform.localPosition = new Vector2(1f, 1f);
+        bubble.transform.localScale = new Vector2(1f, 1f);
 
         Invoke("RecalcScrollbar", 0.1f);
         Invoke("ForceScrollBarToRecalc", 0.2f);
@@ -288,7 +288,7 @@ class GamePlayPhoneSMS : MonoBehaviour
     {
         answerTexts.Clear();
         answerTextsValue.Clear();
-        tmp_el_name_alias = el.name_alias;
+        answerNameAlias = el.name_alias;
 
         BuildAnswersArray(el);
 
@@ -312,18 +312,18 @@ class GamePlayPhoneSMS : MonoBehaviour
             objSeparators[count].SetActive(false);
         }
 
-        VerticalLayoutGroup v1 = objAnswers[0].transform.parent.GetComponent<VerticalLayoutGroup>();
+        VerticalLayoutGroup answersLayout = objAnswers[0].transform.parent.GetComponent<VerticalLayoutGroup>();
         Canvas.ForceUpdateCanvases();
-        v1.CalculateLayoutInputHorizontal();
-        v1.CalculateLayoutInputVertical();
-        v1.SetLayoutHorizontal();
-        v1.SetLayoutVertical();
+        answersLayout.CalculateLayoutInputHorizontal();
+        answersLayout.CalculateLayoutInputVertical();
+        answersLayout.SetLayoutHorizontal();
+        answersLayout.SetLayoutVertical();
 
-        GameObject tmp3 = (GameObject)Instantiate(outcomingSMSView);
-        tmp3.transform.SetParent(v1.transform);
-        tmp3.transform.localPosition = new Vector2(1f, 1f);
-        tmp3.transform.localScale = new Vector2(1f, 1f);
-        Destroy(tmp3);
+        GameObject bubble = (GameObject)Instantiate(outcomingSMSView);
+        bubble.transform.SetParent(answersLayout.transform);
+        bubble.transform.localPosition = new Vector2(1f, 1f);
+        bubble.transform.localScale = new Vector2(1f, 1f);
+        Destroy(bubble);
         Invoke("RecalcScrollbar", 0.1f);
     }
 

@@ -100,7 +100,7 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
 
     public static bool isOpenChildObject = false;
     private bool clicksAnywhereEnabled = true;
-    private ChapterDataResponse.TextItem[] ti = new ChapterDataResponse.TextItem[10];
+    private ChapterDataResponse.TextItem[] textSlots = new ChapterDataResponse.TextItem[10];
 
     private void HideGamePlayUIElements()
     {
@@ -725,15 +725,15 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
     /// </summary>
     private void VibrateByPlanEvent(ChapterDataResponse.PlanEvent pe)
     {
-        long[] vibrationSequenciesArray = new long[pe.parameters.Count * 2 + 1];
-        vibrationSequenciesArray[0] = 0;
+        long[] vibrationPattern = new long[pe.parameters.Count * 2 + 1];
+        vibrationPattern[0] = 0;
         for (int i = 0; i < pe.parameters.Count; i++)
         {
-            vibrationSequenciesArray[1 + i * 2] = int.Parse(pe.parameters[i]);
-            vibrationSequenciesArray[2 + i * 2] = 25;
+            vibrationPattern[1 + i * 2] = int.Parse(pe.parameters[i]);
+            vibrationPattern[2 + i * 2] = 25;
         }
 
-        MMVibrationManager.AndroidVibrate(vibrationSequenciesArray);
+        MMVibrationManager.AndroidVibrate(vibrationPattern);
     }
 
     /// <summary>
@@ -1337,44 +1337,44 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
 
     /// <summary>
     /// Compacts the ten text slots so every entry with text moves to the front in its original
-    /// order, and nulls fill the tail. For example, slots (null, "x", null, "y", …) become ("x",
-    /// "y", null, …). Later code relies on this: it reads a1 as the first line and uses a2 == null
-    /// to mean "single line". The shared ti buffer is overwritten on every call, so this is not
+    /// order, and empty slots fill the tail. For example, slots (null, "x", null, "y", …) become ("x",
+    /// "y", empty, …). Later code relies on this: it reads a1 as the first line and uses a2 == null
+    /// to mean "single line". The shared textSlots buffer is overwritten on every call, so this is not
     /// re-entrant.
     /// </summary>
     private void SortAndCleanTextsArray(ChapterDataResponse.Texts texts)
     {
                
-        ti[0] = texts.a1;
-        ti[1] = texts.a2;
-        ti[2] = texts.a3;
-        ti[3] = texts.a4;
-        ti[4] = texts.a5;
-        ti[5] = texts.a6;
-        ti[6] = texts.a7;
-        ti[7] = texts.a8;
-        ti[8] = texts.a9;
-        ti[9] = texts.a10;
+        textSlots[0] = texts.a1;
+        textSlots[1] = texts.a2;
+        textSlots[2] = texts.a3;
+        textSlots[3] = texts.a4;
+        textSlots[4] = texts.a5;
+        textSlots[5] = texts.a6;
+        textSlots[6] = texts.a7;
+        textSlots[7] = texts.a8;
+        textSlots[8] = texts.a9;
+        textSlots[9] = texts.a10;
 
-        int si = 0; // sortedIndex
+        int sortedIndex = 0;
         for (int i = 0; i < 10; i++)
         {
-            // When the slot at si is empty, shift the rest down one place, leaving an empty last
-            // slot, and test si again on the next pass without advancing it. Stop early once only
+            // When the slot at sortedIndex is empty, shift the rest down one place, leaving an empty last
+            // slot, and test sortedIndex again on the next pass without advancing it. Stop early once only
             // empty slots remain.
-            if ((ti[si] == null) || (ti[si].text == null))
+            if ((textSlots[sortedIndex] == null) || (textSlots[sortedIndex].text == null))
             {
-                for (int j = si; j < 9; j++)
+                for (int j = sortedIndex; j < 9; j++)
                 {
-                    ti[j] = ti[j + 1];
+                    textSlots[j] = textSlots[j + 1];
                 }
-                ti[9] = new ChapterDataResponse.TextItem();
+                textSlots[9] = new ChapterDataResponse.TextItem();
 
                 bool finished = true;
                 // Si estan todos a null en la lista
-                for (int k = si; k <= 9; k++)
+                for (int k = sortedIndex; k <= 9; k++)
                 {
-                    if ((ti[k] != null) && (ti[k].text != null))
+                    if ((textSlots[k] != null) && (textSlots[k].text != null))
                     {
                         finished = false;
                     }
@@ -1386,20 +1386,20 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
             }
             else
             {
-                si++;
+                sortedIndex++;
             }
         }
 
-        texts.a1 = ti[0];
-        texts.a2 = ti[1];
-        texts.a3 = ti[2];
-        texts.a4 = ti[3];
-        texts.a5 = ti[4];
-        texts.a6 = ti[5];
-        texts.a7 = ti[6];
-        texts.a8 = ti[7];
-        texts.a9 = ti[8];
-        texts.a10 = ti[9];
+        texts.a1 = textSlots[0];
+        texts.a2 = textSlots[1];
+        texts.a3 = textSlots[2];
+        texts.a4 = textSlots[3];
+        texts.a5 = textSlots[4];
+        texts.a6 = textSlots[5];
+        texts.a7 = textSlots[6];
+        texts.a8 = textSlots[7];
+        texts.a9 = textSlots[8];
+        texts.a10 = textSlots[9];
     }
 
     /// <summary>

@@ -1,7 +1,7 @@
 /// <summary>
 /// GameManager states the in-game options leave to.
 /// </summary>
-public enum MiniGmameSceneState
+public enum MiniGameSceneState
 {
     GAME_MENU_SCREEN_STATE = GameManager.GAMESTATE_CHAPTERS
 }
