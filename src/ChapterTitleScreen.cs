@@ -7,7 +7,7 @@ using DG.Tweening;
 
 /// <summary>
 /// Chapter intro screen: starts the chapter on the server, preloads its NPC and place images, then
-/// hands the start response to GamePlayScreen and switches to screen 20.
+/// hands the start response to GamePlayScreen and switches to gameplay.
 /// </summary>
 public class ChapterTitleScreen : MonoBehaviour {
     public static ChapterTitleScreen instance;
@@ -118,7 +118,7 @@ public class ChapterTitleScreen : MonoBehaviour {
 
     private void BackEvent()
     {
-        GameManager.instance.SwitchTo(3);
+        GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
     }
 
     /// <summary>
@@ -180,11 +180,11 @@ public class ChapterTitleScreen : MonoBehaviour {
 	    //check for "bank.consumable"
 	    if (Response_OutOfPAPoints(response))
 	    {
-		    // Either button returns to screen 3; only button result 1 also opens the bank.
+		    // Either button returns to the chapters; only OK also opens the bank.
 		    PopupScreen.instance.DisplayPopupClickEvent(LocalizationManager.SharedInstance.GetValueForKey ("ALERT_ERRORS_TITLE"), "Out of PA. Wanna see bank?", delegate(int btnResult) {
-			    GameManager.instance.SwitchTo(3);
+			    GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
 
-			    if (btnResult == 1)
+			    if (btnResult == PopupScreen.DIALOG_OK)
 			    {
 				    MenuScreen.instance.BankClickEvent();
 			    }
@@ -342,7 +342,7 @@ public class ChapterTitleScreen : MonoBehaviour {
 	{
 		// Skips the switch if the screen was closed, for example by Back, during the delay.
 		if (gameObject.activeSelf) {
-			GameManager.instance.SwitchTo(20, currentChapterId);
+			GameManager.instance.SwitchTo(GameManager.GAMESTATE_INGAMEPLAY, currentChapterId);
 		}
 	}
 }

@@ -200,13 +200,13 @@ public class EndOfChapter : MonoBehaviour
     public void BtnBackToChaptersClicked()
     {
         if (buttonsEnabled)
-            GameManager.instance.SwitchTo(3);
+            GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
     }
 
     public void BtnNextChapterClicked()
     {
         if (buttonsEnabled)
-	        GameManager.instance.SwitchTo(10, nextChapterValue);
+	        GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTER_TITLE, nextChapterValue);
     }
 
 }

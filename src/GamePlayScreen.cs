@@ -411,10 +411,10 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
                                                         (int btnResult) =>
                                                        {
                                                            // Returns to the menu screen whichever button was
-                                                           // pressed. Button 1 also opens the bank.
-                                                           GameManager.instance.SwitchTo(3);
+                                                           // pressed. OK also opens the bank.
+                                                           GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
 
-                                                           if (btnResult == 1)
+                                                           if (btnResult == PopupScreen.DIALOG_OK)
                                                            {
                                                                MenuScreen.instance.BankClickEvent();
                                                            }
@@ -1326,7 +1326,7 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
 
     private void BackEvent()
     {
-        GameManager.instance.SwitchTo(3);
+        GameManager.instance.SwitchTo(GameManager.GAMESTATE_CHAPTERS);
     }
 
     public void UpdateOpenChildObject()
