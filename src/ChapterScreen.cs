@@ -61,11 +61,11 @@ public class ChapterScreen : MonoBehaviour
     {
         // Matches the background fitter to the sprite's own proportions, e.g. a 1080x1920 texture
         // gives 0.5625.
-        bgRatio.aspectRatio = (float)AssetCache.instance.LoadSprite("game_ui_back").texture.width / (float)AssetCache.instance.LoadSprite("game_ui_back").texture.height;
+        bgRatio.aspectRatio = (float)AssetCache.instance.LoadSprite("game_ui_back").texture.width / AssetCache.instance.LoadSprite("game_ui_back").texture.height;
         imgBGTopPanel.sprite = AssetCache.instance.LoadSprite("game_ui_back");
         logo.sprite = AssetCache.instance.LoadSprite("game_ui_logo");
         imgCharcterTopPanel.sprite = AssetCache.instance.LoadSprite("game_ui_avatar");
-        logo.GetComponent<AspectRatioFitter>().aspectRatio = (float)logo.sprite.texture.width / (float)logo.sprite.texture.height;
+        logo.GetComponent<AspectRatioFitter>().aspectRatio = (float)logo.sprite.texture.width / logo.sprite.texture.height;
         // The chest sprite is assigned only once the closed-chest image from the config has been
         // downloaded and cached under this key.
         AssetCache.instance.EnqueueOneResAndWait("game_ui_free_pa_chest_closed", GameManager.instance.getGameData().GetBigConfig().payload.game.ux.plugins.gatcha.rewards.box.images.close, () =>

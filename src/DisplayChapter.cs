@@ -33,7 +33,7 @@ public class DisplayChapter : MonoBehaviour
         this.chapterDetail = chapterDetail;
 
         // Uses the proportions of the shared background sprite, not of the sprite passed in.
-        bgRatio.aspectRatio = (float)AssetCache.instance.LoadSprite("game_ui_back").texture.width / (float)AssetCache.instance.LoadSprite("game_ui_back").texture.height;
+        bgRatio.aspectRatio = (float)AssetCache.instance.LoadSprite("game_ui_back").texture.width / AssetCache.instance.LoadSprite("game_ui_back").texture.height;
         imgBg.sprite = sprite;
         txtChapterTitle.text = chapterDetail.slug;
 

@@ -21,8 +21,7 @@ public class DisplaySeason : MonoBehaviour
         int chaptersCount = 0;
         for (int i = 0; i < chapters.Count; i++)
         {
-            GameObject chapterObject;
-            chapterObject = Spawner.Spawn("Chapter");
+            GameObject chapterObject = Spawner.Spawn("Chapter");
             DisplayChapter chapter = chapterObject.GetComponent<DisplayChapter>();
             chapter.DisplayChapterData(i + 1, AssetCache.instance.LoadSprite("game_ui_back"), chapters[i]);
             chapterObject.transform.SetParent(chapterObjectParent);
@@ -51,8 +50,7 @@ public class DisplaySeason : MonoBehaviour
         // Scroll position is index over count; chapter index 3 of 10 gives 0.3.
         if (hasCurrentChapter)
         {
-            float normalizedValue;
-            normalizedValue = (float)index / (float)chaptersCount;
+            float normalizedValue = (float)index / chaptersCount;
 
             ScrollRectEx scrollRectEx = chapterObjectParent.parent.GetComponent<ScrollRectEx>();
 
@@ -71,12 +69,10 @@ public class DisplaySeason : MonoBehaviour
     {
         if (hasCurrentChapter)
         {
-            float normalizedValue;
-
             // Expects the scroll view three levels above this group.
             ScrollRectEx scrollRectEx = transform.parent.parent.parent.GetComponent<ScrollRectEx>();
 
-            normalizedValue = this.transform.GetSiblingIndex() / 4.5f;
+            float normalizedValue = this.transform.GetSiblingIndex() / 4.5f;
 
             scrollRectEx.verticalNormalizedPosition = 1f - normalizedValue;
         }

@@ -159,7 +159,7 @@ public class GameData
 
         if (PlayerPrefs.HasKey("_payload_is_guest"))
         {
-            this.isGuest = (PlayerPrefs.GetInt("_payload_is_guest") == 1) ? true : false;
+            this.isGuest = PlayerPrefs.GetInt("_payload_is_guest") == 1;
         }
         else
         {
@@ -168,7 +168,7 @@ public class GameData
 
         if (PlayerPrefs.HasKey("_payload_is_email_confirmed"))
         {
-            this.isEmailConfirmed = (PlayerPrefs.GetInt("_payload_is_email_confirmed") == 1) ? true : false;
+            this.isEmailConfirmed = PlayerPrefs.GetInt("_payload_is_email_confirmed") == 1;
         }
         else
         {

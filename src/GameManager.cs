@@ -54,8 +54,7 @@ public class GameManager : MonoBehaviour
 
         BetterStreamingAssets.Initialize();
 
-        GameObject a = new GameObject("AssetCache");
-        a.AddComponent<AssetCache>();
+        new GameObject("AssetCache").AddComponent<AssetCache>();
         AudioManager.SharedInstance.PlayBackgroundMusic();
 
         ThirdParty.Mediation.MediationManager.SharedInstance.OnAdClosed += OnAdClosed;

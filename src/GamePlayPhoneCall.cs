@@ -45,8 +45,8 @@ class GamePlayPhoneCall : MonoBehaviour
             baseIconAnswerLoc = iconAnswer.transform.localPosition;
         }
 
-        transform.localPosition = new Vector3(hiddenLoc.x, hiddenLoc.y, hiddenLoc.z);
-        transform.localScale = new Vector3(hiddenScale.x, hiddenScale.y, hiddenScale.z);
+        transform.localPosition = hiddenLoc;
+        transform.localScale = hiddenScale;
 
 
         imgBackground.sprite = AssetCache.instance.LoadSprite ("game_ui_back");

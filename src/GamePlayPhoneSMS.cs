@@ -55,8 +55,8 @@ class GamePlayPhoneSMS : MonoBehaviour
 
         // Starts below the screen at half scale, which is the pose the show animation tweens back
         // from.
-        transform.localPosition = new Vector3(hiddenLoc.x, hiddenLoc.y, hiddenLoc.z);
-        transform.localScale = new Vector3(hiddenScale.x, hiddenScale.y, hiddenScale.z);
+        transform.localPosition = hiddenLoc;
+        transform.localScale = hiddenScale;
 
         hidden = true;
         EnableDisableObject(false);
@@ -90,7 +90,7 @@ class GamePlayPhoneSMS : MonoBehaviour
             // Items whose type is neither "me" nor "npc" add no bubble.
             if (item.type.Equals("me"))
             {
-                GameObject bubble = (GameObject)Instantiate(outcomingSMSView);
+                GameObject bubble = Instantiate(outcomingSMSView);
                 SMSView smsView = bubble.GetComponent<SMSView>();
                 // Only the first text of each item is shown, and this line throws if texts is
                 // empty.
@@ -104,7 +104,7 @@ class GamePlayPhoneSMS : MonoBehaviour
 
             if (item.type.Equals("npc"))
             {
-                var bubble = (GameObject)Instantiate(incomingSMSView);
+                var bubble = Instantiate(incomingSMSView);
                 SMSView smsView = bubble.GetComponent<SMSView>();
                 smsView.SetText(item.texts[0].text);
                 smsView.SetHeaderText(item.name);
@@ -197,7 +197,7 @@ class GamePlayPhoneSMS : MonoBehaviour
 
     public void SetupNPC(string headerText, string text, string gender)
     {
-        var bubble = (GameObject)Instantiate(incomingSMSView);
+        var bubble = Instantiate(incomingSMSView);
         SMSView smsView = bubble.GetComponent<SMSView>();
         smsView.SetText(text);
         smsView.SetHeaderText(headerText);
@@ -229,7 +229,7 @@ class GamePlayPhoneSMS : MonoBehaviour
 
     public void SetupMe(string headerText, string text)
     {
-        GameObject bubble = (GameObject)Instantiate(outcomingSMSView);
+        GameObject bubble = Instantiate(outcomingSMSView);
         SMSView smsView = bubble.GetComponent<SMSView>();
         smsView.SetText(text);
         smsView.SetHeaderText(headerText);
@@ -255,7 +255,7 @@ class GamePlayPhoneSMS : MonoBehaviour
 
         ClearAnswers();
 
-        GameObject bubble = (GameObject)Instantiate(outcomingSMSView);
+        GameObject bubble = Instantiate(outcomingSMSView);
         SMSView smsView = bubble.GetComponent<SMSView>();
         // n indexes the answers built by the last SetupAnswers call, in a1 to a5 order without
         // gaps.
@@ -319,7 +319,7 @@ class GamePlayPhoneSMS : MonoBehaviour
         answersLayout.SetLayoutHorizontal();
         answersLayout.SetLayoutVertical();
 
-        GameObject bubble = (GameObject)Instantiate(outcomingSMSView);
+        GameObject bubble = Instantiate(outcomingSMSView);
         bubble.transform.SetParent(answersLayout.transform);
         bubble.transform.localPosition = new Vector2(1f, 1f);
         bubble.transform.localScale = new Vector2(1f, 1f);

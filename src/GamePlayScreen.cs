@@ -684,7 +684,7 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
 
                         // Sets the aspect ratio from the sprite's texture. For example, a 1200x800
                         // image gives 1.5.
-                        eventImageRatio.aspectRatio = (float)spr.texture.width / (float)spr.texture.height;
+                        eventImageRatio.aspectRatio = (float)spr.texture.width / spr.texture.height;
                         eventImage.sprite = spr;
 
                         Invoke("LaunchEventImageFrameAnim", 0.5f);

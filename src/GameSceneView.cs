@@ -42,10 +42,6 @@ public class GameSceneView : MonoBehaviour
 
         public string face;
 
-        public GameSceneViewState()
-        {
-        }
-
         public void CopyTo(GameSceneViewState t)
         {
             t.numberOfCharacters = this.numberOfCharacters;
@@ -784,7 +780,7 @@ public class GameSceneView : MonoBehaviour
             {
                 // The repeating effect is stopped first so it cannot move the background again
                 // after the reset below.
-                CancelInvoke(("TraumaEffect"));
+                CancelInvoke("TraumaEffect");
                 Invoke("CancelTraumaEffect", ANIM_TIME_ZOOM_IN);
                 tmax = Math.Max(tmax, ANIM_TIME_ZOOM_IN);
             }
@@ -794,10 +790,10 @@ public class GameSceneView : MonoBehaviour
         {
             if (!currState.filterDrunk)
             {
-                CancelInvoke(("DrunkEffect"));
+                CancelInvoke("DrunkEffect");
                 // InitDrunkEffect may still be pending from the scene that started the effect;
                 // cancelling it prevents DrunkEffect restarting after the drunk filter ends.
-                CancelInvoke(("InitDrunkEffect"));
+                CancelInvoke("InitDrunkEffect");
 
                 Invoke("CancelDrunkEffect", 0.5f);
                 tmax = Math.Max(tmax, 0.5f);
@@ -978,7 +974,7 @@ public class GameSceneView : MonoBehaviour
                             assetPath = "NpcAnimations/lee_jang_decoupage_anim";
                         }
                         GameObject prefab = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(assetPath));
-                        prefab.gameObject.transform.parent = par.transform;
+                        prefab.transform.parent = par.transform;
 
                         prefab.transform.position = new Vector3(baseLocCharacter[n].x, prefab.transform.position.y, prefab.transform.position.z);
                         // Every animated character shares a single stored rest height, taken from

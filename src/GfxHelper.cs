@@ -2,8 +2,6 @@ using UnityEngine;
 
 public class GfxHelper : MonoBehaviour {
 
-    public GfxHelper() {
-    }
     /// <summary>
     /// Scales the sprite so it fills the orthographic camera view. keepAspect matches the height
     /// only, so the width may overflow or fall short.
