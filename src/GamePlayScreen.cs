@@ -213,8 +213,7 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
     /// </summary>
     public void Anim_ApplyNewView()
     {
-        float delayTime = 0.0f;
-        delayTime = GameSceneView.instance.Anim_ApplyNewSceneView();
+        float delayTime = GameSceneView.instance.Anim_ApplyNewSceneView();
         delayTime = Math.Max(delayTime, GameSceneWeather.instance.Anim_ApplyNewSceneView());
 
         // The SMS history is kept only while the same non-zero npc_id continues. A change of

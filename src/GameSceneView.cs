@@ -210,10 +210,10 @@ public class GameSceneView : MonoBehaviour
 
     private void AddTestSpinePrefab()
     {
-        GameObject par = imgCharacter[0].transform.parent.gameObject;
+        GameObject characterParent = imgCharacter[0].transform.parent.gameObject;
         string assetPath = GameAssets.S_PATH_NPC_ANIMATION + "NpcAnim_Britney";
         GameObject prefab = (GameObject)Instantiate(Resources.Load(assetPath));
-        prefab.transform.parent = par.transform;
+        prefab.transform.parent = characterParent.transform;
 
     }
 
@@ -597,13 +597,13 @@ public class GameSceneView : MonoBehaviour
                 if (prevState.isAnim[n])
                 {
                     int idx = n;
-                    SkeletonAnimation ss = animCharacter[n];
+                    SkeletonAnimation figure = animCharacter[n];
                     // The skeleton's alpha is tweened instead of a renderer, and the slot is
                     // cleared only on completion. The index is copied into idx so the lambda
                     // captures this slot's number, not the loop variable. This fade is not added
                     // to tmax, so the next phase does not wait for it, and the slot is cleared only
                     // if no new figure took it meanwhile.
-                    DOTween.To(() => ss.skeleton.a, (x) => ss.skeleton.a = x, 0.0f, ANIM_TIME_CHARACTER_FADE_OUT).OnComplete(() => { Destroy(ss.gameObject); ss.gameObject.transform.parent = null; if (animCharacter[idx] == ss) animCharacter[idx] = null; });
+                    DOTween.To(() => figure.skeleton.a, (x) => figure.skeleton.a = x, 0.0f, ANIM_TIME_CHARACTER_FADE_OUT).OnComplete(() => { Destroy(figure.gameObject); figure.gameObject.transform.parent = null; if (animCharacter[idx] == figure) animCharacter[idx] = null; });
                 }
                 else
                 {
@@ -724,9 +724,9 @@ public class GameSceneView : MonoBehaviour
 
                 if (currState.spBackground != null)
                 {
-                    BlurTextureGen bt = new BlurTextureGen();
-                    Texture2D bimg = bt.GenerateBlurredTexture(currState.spBackground.texture);
-                    sprBackgroundBlurred.sprite = Sprite.Create(bimg, new Rect(0, 0, bimg.width, bimg.height), new Vector2(0.5f, 0.5f), 100);
+                    BlurTextureGen blurGenerator = new BlurTextureGen();
+                    Texture2D blurredTexture = blurGenerator.GenerateBlurredTexture(currState.spBackground.texture);
+                    sprBackgroundBlurred.sprite = Sprite.Create(blurredTexture, new Rect(0, 0, blurredTexture.width, blurredTexture.height), new Vector2(0.5f, 0.5f), 100);
                     sprBackgroundBlurred.color = new Color(0.0f, 0.0f, 0.0f, 0.0f);
 
                 }
@@ -966,7 +966,7 @@ public class GameSceneView : MonoBehaviour
                     {
                         // All animated characters are parented under the same object as the image
                         // slots.
-                        GameObject par = imgCharacter[0].transform.parent.gameObject;
+                        GameObject characterParent = imgCharacter[0].transform.parent.gameObject;
                         string assetPath = GameAssets.S_PATH_NPC_ANIMATION + currState.animations[n] + "_anim";
                         if (assetPath.Equals("NpcAnimations/lee_jang_découpage_anim"))
                         {
@@ -974,7 +974,7 @@ public class GameSceneView : MonoBehaviour
                             assetPath = "NpcAnimations/lee_jang_decoupage_anim";
                         }
                         GameObject prefab = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(assetPath));
-                        prefab.transform.parent = par.transform;
+                        prefab.transform.parent = characterParent.transform;
 
                         prefab.transform.position = new Vector3(baseLocCharacter[n].x, prefab.transform.position.y, prefab.transform.position.z);
                         // Every animated character shares a single stored rest height, taken from
@@ -982,15 +982,15 @@ public class GameSceneView : MonoBehaviour
                         // this height.
                         baseLocAnimCharacter_y = prefab.transform.position.y;
 
-                        SkeletonAnimation ss = prefab.GetComponent<SkeletonAnimation>();
-                        animCharacter[n] = ss;
+                        SkeletonAnimation figure = prefab.GetComponent<SkeletonAnimation>();
+                        animCharacter[n] = figure;
                         // A new figure starts in the looping "stay" animation at zero alpha and
                         // fades in over 1 second.
                         animCharacter[n].AnimationName = "stay";
                         animCharacter[n].loop = true;
                         animCharacter[n].skeleton.a = 0.0f;
 
-                        DOTween.To(() => ss.skeleton.a, (x) => ss.skeleton.a = x, 1.0f, ANIM_TIME_CHARACTER_FADE_IN);
+                        DOTween.To(() => figure.skeleton.a, (x) => figure.skeleton.a = x, 1.0f, ANIM_TIME_CHARACTER_FADE_IN);
 
                     }
                 }
