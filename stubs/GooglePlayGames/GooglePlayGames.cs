@@ -1,4 +1,4 @@
-// Stand-in for the types of Google Play Games and Google Play services that the first commit's
+// Stand-in for the types of Google Play Games and Google Play services that the game's
 // interface files name: empty, nothing calls them.
 namespace GooglePlayGames { public interface TokenClient { } }
 namespace GooglePlayGames.BasicApi

@@ -1,2 +1,2 @@
-// Stand-in for SimpleJSON: the first commit only imports the namespace.
+// Stand-in for SimpleJSON: the game only imports the namespace.
 namespace SimpleJSON { public class JSONNode { } }

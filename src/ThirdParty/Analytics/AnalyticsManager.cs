@@ -53,7 +53,7 @@ namespace ThirdParty.Analytics
         {
             // The price is turned into a string and back to float because the Facebook and
             // Firebase methods take float; Adjust receives the original double.
-            FBAnalyticsManager.SharedInstance.LogPurchaeEvent(float.Parse(price.ToString()), currency, productID);
+            FBAnalyticsManager.SharedInstance.LogPurchaseEvent(float.Parse(price.ToString()), currency, productID);
 
             FirebaseManager.SharedInstance.LogPurchaseEvent(float.Parse(price.ToString()), currency, productID);
 

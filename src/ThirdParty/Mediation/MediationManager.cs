@@ -69,10 +69,10 @@ namespace ThirdParty.Mediation
 
 		public void Init()
 		{
-			string APP_ID = GameManager.instance.getGameData().GetBigConfig().payload.game.plugins.admob.applications.android;
+			string appId = GameManager.instance.getGameData().GetBigConfig().payload.game.plugins.admob.applications.android;
 
 			// The app ID is always the Android entry from the config.
-			MobileAds.Initialize(APP_ID);
+			MobileAds.Initialize(appId);
 
 			// RewardBasedVideoAd.Instance is a shared object, so calling Init twice would attach
 			// every handler twice.

@@ -78,7 +78,7 @@ namespace ThirdParty.Analytics.Facebook
          *  https://developers.facebook.com/docs/app-events/reference
         */
 
-        public void LogPurchaeEvent(float price, string currency, string productID)
+        public void LogPurchaseEvent(float price, string currency, string productID)
         {
             // The product ID is sent as a custom "packagename" parameter.
             FB.LogPurchase(price, currency, new Dictionary<string, object>() { { "packagename", productID } });
