@@ -1011,49 +1011,49 @@ public class GamePlayScreen : MonoBehaviour, IPointerClickHandler
     {
         currState.sceneHasNarrative = true;
 
-        string aux = string.Empty;
+        string narrativeText = string.Empty;
 
         if (el.texts.a1.text != null)
         {
-            aux = aux + el.texts.a1.text;
+            narrativeText = narrativeText + el.texts.a1.text;
         }
         if (el.texts.a2.text != null)
         {
-            aux = aux + el.texts.a2.text;
+            narrativeText = narrativeText + el.texts.a2.text;
         }
         if (el.texts.a3.text != null)
         {
-            aux = aux + el.texts.a3.text;
+            narrativeText = narrativeText + el.texts.a3.text;
         }
         if (el.texts.a4.text != null)
         {
-            aux = aux + el.texts.a4.text;
+            narrativeText = narrativeText + el.texts.a4.text;
         }
         if (el.texts.a5.text != null)
         {
-            aux = aux + el.texts.a5.text;
+            narrativeText = narrativeText + el.texts.a5.text;
         }
         if (el.texts.a6.text != null)
         {
-            aux = aux + el.texts.a6.text;
+            narrativeText = narrativeText + el.texts.a6.text;
         }
         if (el.texts.a7.text != null)
         {
-            aux = aux + el.texts.a7.text;
+            narrativeText = narrativeText + el.texts.a7.text;
         }
         if (el.texts.a8.text != null)
         {
-            aux = aux + el.texts.a8.text;
+            narrativeText = narrativeText + el.texts.a8.text;
         }
         if (el.texts.a9.text != null)
         {
-            aux = aux + el.texts.a9.text;
+            narrativeText = narrativeText + el.texts.a9.text;
         }
         if (el.texts.a10.text != null)
         {
-            aux = aux + el.texts.a10.text;
+            narrativeText = narrativeText + el.texts.a10.text;
         }
-        currState.text = aux;
+        currState.text = narrativeText;
     }
 
     // NPC
