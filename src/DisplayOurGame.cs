@@ -48,17 +48,19 @@ public class DisplayOurGame : MonoBehaviour {
 		string resName = "promote_ui_back_" + Path.GetFileName(imageUrl);
 		// Background and logo ratios are both width over height; an image that is not cached is
 		// left out.
-		if (AssetCache.instance.LoadSprite(resName) != null)
+		Sprite bgSprite = AssetCache.instance.LoadSprite(resName);
+		if (bgSprite != null)
 		{
-			aspectRatio.aspectRatio = (float)AssetCache.instance.LoadSprite(resName).texture.width / AssetCache.instance.LoadSprite(resName).texture.height;
-			imgGameBg.sprite = AssetCache.instance.LoadSprite(resName);
+			aspectRatio.aspectRatio = (float)bgSprite.texture.width / bgSprite.texture.height;
+			imgGameBg.sprite = bgSprite;
 		}
 	
 		string resNameLogo = "promote_ui_logo_" + Path.GetFileName(logoUrl);
-		if (AssetCache.instance.LoadSprite(resNameLogo) != null)
+		Sprite logoSprite = AssetCache.instance.LoadSprite(resNameLogo);
+		if (logoSprite != null)
 		{
-			aspectRatioLogo.aspectRatio = (float)AssetCache.instance.LoadSprite(resNameLogo).texture.width / AssetCache.instance.LoadSprite(resNameLogo).texture.height;
-			imgGameLogo.sprite = AssetCache.instance.LoadSprite(resNameLogo);
+			aspectRatioLogo.aspectRatio = (float)logoSprite.texture.width / logoSprite.texture.height;
+			imgGameLogo.sprite = logoSprite;
 		}
     }
 
